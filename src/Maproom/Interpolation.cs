@@ -1,0 +1,137 @@
+using System.Drawing;
+using System.Drawing.Imaging;
+
+namespace SyviMex.Maproom
+{
+    public static class Interpolation
+    {
+        /// <summary>
+        /// Takes one pointer per image row, so row y's bytes start at sourceByteRowArray[y].
+        /// pixelOffset picks the channel within a pixel of pixelSize bytes.
+        /// </summary>
+        public unsafe delegate byte InterpolateMethod(byte*[] sourceByteRowArray, float fractionX, float fractionY, int imageWidth, int imageHeight, int x, int y, byte pixelSize, byte pixelOffset);
+
+        public static unsafe byte None(byte*[] sourceByteRowArray, float fractionX, float fractionY, int imageWidth, int imageHeight, int x, int y, byte pixelSize, byte pixelOffset)
+        {
+            // Nearest sample: the fractions are ignored and the pixel at (x, y) is returned as it
+            // is.
+            byte* pPixelRow = (byte*)sourceByteRowArray[y];
+            return pPixelRow[(x * pixelSize) + pixelOffset];
+        }
+
+        public static unsafe byte Bilinear(byte*[] sourceByteRowArray, float fractionX, float fractionY, int imageWidth, int imageHeight, int x, int y, byte pixelSize, byte pixelOffset)
+        {
+            byte* pSourceRow0 = (byte*)sourceByteRowArray[y];
+            byte* pSourceRow1 = (byte*)sourceByteRowArray[y];
+            // On the last row the second row stays equal to the first, so nothing is read past the
+            // image.
+            if (y < imageHeight - 1)
+            {
+                // Use next row if available
+                pSourceRow1 = (byte*)sourceByteRowArray[y + 1];
+            }
+
+            int nextPixelOffset = 0;
+            // On the last column the right neighbour is the pixel itself, which keeps the read
+            // inside the row.
+            if (x < imageWidth - 1)
+            {
+                // Use next pixel if available
+                nextPixelOffset = 1;
+            }
+
+            // Interleave pixel data
+            byte* pPixelRow0 = pSourceRow0;
+            byte* newPixelRow0 = pSourceRow0;
+            byte* pPixelRow1 = pSourceRow1;
+            byte* newPixelRow1 = pSourceRow1;
+
+            byte pixel_00 = pPixelRow0[(x * pixelSize) + pixelOffset];
+            byte pixel_01 = pPixelRow1[(x * pixelSize) + pixelOffset];
+            byte pixel_10 = newPixelRow0[((x + nextPixelOffset) * pixelSize) + pixelOffset];
+            byte pixel_11 = newPixelRow1[((x + nextPixelOffset) * pixelSize) + pixelOffset];
+
+            // Blends horizontally, then vertically. For example, pixel_00=100, pixel_10=200,
+            // fractionX=0.25 gives x1=125.
+            float x1 = (1.0f - fractionX) * pixel_00 + fractionX * pixel_10;
+            float x2 = (1.0f - fractionX) * pixel_01 + fractionX * pixel_11;
+            // The cast truncates instead of rounding, so 127.9 becomes 127.
+            byte newPixel = (byte)((1.0f - fractionY) * x1 + fractionY * x2);
+
+            return newPixel;
+        }
+
+        // https://www.paintcodeapp.com/news/code-for-resampling-images
+        public static unsafe void DEV_interpolateImage(string imagepath, string outputpath, string interpolator)
+        {
+            Bitmap source = new Bitmap(imagepath);
+            Rectangle rectSource = new Rectangle(0, 0, source.Width, source.Height);
+            BitmapData bmpSource = source.LockBits(rectSource, ImageLockMode.ReadWrite, source.PixelFormat);
+
+            Bitmap target = new Bitmap(source.Width, source.Height, source.PixelFormat);
+            Rectangle targetSource = new Rectangle(0, 0, target.Width, target.Height);
+            BitmapData bmpTarget = target.LockBits(targetSource, ImageLockMode.ReadWrite, target.PixelFormat);
+
+            // Any format other than 32bpp ARGB is handled as 3 bytes per pixel, so the loops only
+            // fit 24bpp images.
+            byte pixelSize = 3;
+            if (source.PixelFormat == PixelFormat.Format32bppArgb)
+            {
+                pixelSize = 4;
+            }
+
+            InterpolateMethod interpolatormethod = None;
+            switch (interpolator)
+            {
+                case "bilinear":
+                    interpolatormethod = Bilinear;
+                    break;
+                case "none":
+                    interpolatormethod = None;
+                    break;
+                default:
+                    interpolatormethod = None;
+                    break;
+            }
+
+            // Row pointers are set up once, using Stride, because rows can carry padding bytes
+            // beyond Width*pixelSize.
+            byte*[] sourceByteRowArray = new byte*[source.Height];
+            for (int rowIndex = 0; rowIndex < source.Height; rowIndex++)
+            {
+                sourceByteRowArray[rowIndex] = (byte*)((byte*)bmpSource.Scan0 + (rowIndex * bmpSource.Stride));
+            }
+
+            for (int y = 0; y < source.Height; y++)
+            {
+                // struct with byte-data for the image
+                byte* pTargetRow = (byte*)bmpTarget.Scan0 + (y * bmpTarget.Stride);
+
+                for (int x = 0; x < source.Width; x++)
+                {
+                    // Determine source pixel coordinates
+                    PointF sourceCoords = new PointF(0.0f, 0.5f);
+
+                    if (pixelSize == 4)
+                    {
+                        // Set alpha to fully opaque
+                        pTargetRow[(x * pixelSize) + 3] = 255;
+                    }
+
+                    // final target color pixelrow
+                    pTargetRow[(x * pixelSize) + 2] = interpolatormethod(sourceByteRowArray, sourceCoords.X, sourceCoords.Y, source.Width, source.Height, x, y, pixelSize, 2);
+                    pTargetRow[(x * pixelSize) + 1] = interpolatormethod(sourceByteRowArray, sourceCoords.X, sourceCoords.Y, source.Width, source.Height, x, y, pixelSize, 1);
+                    pTargetRow[(x * pixelSize) + 0] = interpolatormethod(sourceByteRowArray, sourceCoords.X, sourceCoords.Y, source.Width, source.Height, x, y, pixelSize, 0);
+                }
+            }
+
+            // Saves while the bits are still locked; the unlocks follow and the bitmaps are
+            // disposed only after that.
+            target.Save(outputpath, ImageFormat.Png);
+            target.UnlockBits(bmpTarget);
+            target.Dispose();
+            source.UnlockBits(bmpSource);
+            source.Dispose();
+        }
+    }
+}

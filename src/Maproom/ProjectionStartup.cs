@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using System.Reflection;
+
+namespace SyviMex.Maproom
+{
+    public class ProjectionStartup
+    {
+        /// <summary>
+        /// Hooks assembly resolution once, before the class is first used, so the projections
+        /// library can be loaded from an embedded resource.
+        /// </summary>
+        static ProjectionStartup()
+        {
+            AppDomain.CurrentDomain.AssemblyResolve += AssemblyResolver;
+        }
+
+        private static System.Reflection.Assembly AssemblyResolver(object sender, ResolveEventArgs args)
+        {
+            System.Reflection.Assembly executingAssembly = System.Reflection.Assembly.GetExecutingAssembly();
+
+            string[] Names = executingAssembly.GetManifestResourceNames();
+
+            foreach (string Name in Names)
+            {
+                Console.WriteLine(Name);
+            }
+
+            // Every failed resolution returns this embedded library whatever assembly was asked
+            // for; a missing resource makes stream null and throws.
+            string thisExe = "SyviMex.Maproom.DotSpatial.Projections.dll";
+            using (System.IO.Stream stream = executingAssembly.GetManifestResourceStream(thisExe))
+            {
+                byte[] ba = new byte[stream.Length];
+                stream.Read(ba, 0, ba.Length);
+                Assembly DotSpatialProjections = Assembly.Load(ba);
+                return DotSpatialProjections;
+            }
+        }
+    }
+}

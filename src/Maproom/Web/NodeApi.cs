@@ -1,0 +1,141 @@
+using SyviMex.Json;
+using Newtonsoft.Json;
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace SyviMex.Maproom.Web
+{
+    public static class NodeApi
+    {
+        private static string NodeApiUrl = "https://api.nodeserver.example/";
+        public static async Task SendCybercitySampleData(string emailTo)
+        {
+            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(NodeApiUrl + "cc3d/sampledata");
+
+            httpWebRequest.Method = "POST";
+            httpWebRequest.Timeout = 100000;
+            httpWebRequest.ContentType = "application/json";
+
+            var ccOrderData = new CC3DOrderData();
+            ccOrderData.emailTo = emailTo;
+
+            String authJson = ccOrderData.Serialize();
+
+            byte[] requestBody = Encoding.UTF8.GetBytes(authJson);
+            // Writing the body happens outside the try, so a failure to open or write the request
+            // stream throws to the caller instead of being caught.
+            using (Stream postStream = await httpWebRequest.GetRequestStreamAsync().ConfigureAwait(false))
+            {
+                await postStream.WriteAsync(requestBody, 0, requestBody.Length);
+            }
+
+            try
+            {
+                // The response is read and discarded; the task completes without reporting success
+                // or failure to the caller.
+                using (HttpWebResponse httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync().ConfigureAwait(false))
+                {
+                    using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
+                    {
+                        JsonSerializerSettings settings = new JsonSerializerSettings
+                        {
+                            NullValueHandling = NullValueHandling.Ignore,
+                            MissingMemberHandling = MissingMemberHandling.Ignore
+                        };
+
+                        var responseString = await streamReader.ReadToEndAsync().ConfigureAwait(false);
+                    }
+                }
+            }
+            catch (WebException ex)
+            {
+                // Only HTTP-level errors carry a response; network failures leave it null and are
+                // swallowed here with nothing else done.
+                if (ex.Response != null)
+                {
+                    using (var stream = new StreamReader(ex.Response.GetResponseStream()))
+                    {
+                        JsonSerializerSettings settings = new JsonSerializerSettings
+                        {
+                            NullValueHandling = NullValueHandling.Ignore,
+                            MissingMemberHandling = MissingMemberHandling.Ignore
+                        };
+
+
+                    }
+                }
+            }
+        }
+        /// <summary>
+        /// The KML file is read whole into memory and sent as Base64, which grows it by about a
+        /// third (3 bytes to 4 characters); a missing file throws before any request is sent.
+        /// </summary>
+        public static async Task SendCybercity3DOrder(string emailFrom, string emailTo, string kmlPath)
+        {
+            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(NodeApiUrl + "cc3d/order");
+
+            httpWebRequest.Method = "POST";
+            httpWebRequest.Timeout = 100000;
+            httpWebRequest.ContentType = "application/json";
+
+            // Reading the file happens before the request stream is opened, so a bad path never
+            // leaves a half-started POST.
+            byte[] bytes = File.ReadAllBytes(kmlPath);
+            String file = Convert.ToBase64String(bytes);
+
+            var ccOrderData = new CC3DOrderData();
+            ccOrderData.emailFrom = emailFrom;
+            ccOrderData.emailTo = emailTo;
+            ccOrderData.kml = file;
+
+            String authJson = ccOrderData.Serialize();
+
+            byte[] requestBody = Encoding.UTF8.GetBytes(authJson);
+            using (Stream postStream = await httpWebRequest.GetRequestStreamAsync().ConfigureAwait(false))
+            {
+                await postStream.WriteAsync(requestBody, 0, requestBody.Length);
+            }
+
+            try
+            {
+                // As with sample data, the reply body is read but unused, so the caller cannot
+                // tell whether the order was accepted.
+                using (HttpWebResponse httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync().ConfigureAwait(false))
+                {
+                    using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
+                    {
+                        JsonSerializerSettings settings = new JsonSerializerSettings
+                        {
+                            NullValueHandling = NullValueHandling.Ignore,
+                            MissingMemberHandling = MissingMemberHandling.Ignore
+                        };
+
+                        var responseString = await streamReader.ReadToEndAsync().ConfigureAwait(false);
+                    }
+                }
+            }
+            catch (WebException ex)
+            {
+                // WebExceptions are caught and dropped, so an error from the server ends the task
+                // normally without reaching the caller.
+                if (ex.Response != null)
+                {
+                    using (var stream = new StreamReader(ex.Response.GetResponseStream()))
+                    {
+                        JsonSerializerSettings settings = new JsonSerializerSettings
+                        {
+                            NullValueHandling = NullValueHandling.Ignore,
+                            MissingMemberHandling = MissingMemberHandling.Ignore
+                        };
+
+
+                    }
+                }
+            }
+        }
+
+    }
+}
