@@ -45,9 +45,9 @@ namespace SyviMex.Maproom
             return row;
         }
 
-        public object GetTile(int x, int y)
+        public T GetTile(int x, int y)
         {
-            object tile = null;
+            T tile = default(T);
 
             List<T> row = GetRow(y);
             if (row != null && x < row.Count)

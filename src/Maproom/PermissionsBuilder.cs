@@ -64,7 +64,7 @@ namespace SyviMex.Maproom
                 if (!Directory.Exists(Path.GetDirectoryName(localDirtyObject.filepath)))
                     Directory.CreateDirectory(Path.GetDirectoryName(localDirtyObject.filepath));
 
-                if (localDirtyObject.ToSingle(ref json)) json.StoreInFile(localDirtyObject.filepath);
+                if (Serialize.ToSingle<dirty>(localDirtyObject, ref json)) JsonTools.StoreInFile(json, localDirtyObject.filepath);
             }
             else
             {
