@@ -83,7 +83,7 @@ namespace SyviMex.Maproom.License
             dynamic jsonResp = JsonConvert.DeserializeObject<dynamic>(resp);
             // A reply without success is treated as no keys found. The error body is not shown to
             // the caller.
-            if (jsonResp.success)
+            if ((bool)jsonResp.success)
             {
                 var data = (Newtonsoft.Json.Linq.JArray) (jsonResp.data);
                 string result = "";
@@ -97,7 +97,7 @@ namespace SyviMex.Maproom.License
                     resp = CryptlexApi.RevokePkey(pkeyID);
                     jsonResp = JsonConvert.DeserializeObject<dynamic>(resp);
 
-                    if (jsonResp.success) {
+                    if ((bool)jsonResp.success) {
                         result += "\r\n\t"+resp;
                     } else {
                         result += "\r\n\t" + resp;
@@ -121,7 +121,7 @@ namespace SyviMex.Maproom.License
             CryptlexApi.ApiKey = ApiKey;
             string resp = CryptlexApi.FindPkey(VersionId, email);
             dynamic jsonResp = JsonConvert.DeserializeObject<dynamic>(resp);
-            if (jsonResp.success)
+            if ((bool)jsonResp.success)
             {
                 var data = (Newtonsoft.Json.Linq.JArray)(jsonResp.data);
                 string result = "";
@@ -164,14 +164,14 @@ namespace SyviMex.Maproom.License
             // FindPkey's argument order.
             string resp = CryptlexApi.GetPkeyId(productKey, VersionId);
             dynamic jsonResp = JsonConvert.DeserializeObject<dynamic>(resp);
-            if (jsonResp.success)
+            if ((bool)jsonResp.success)
             {
                 // The lookup by key string only yields the ID. The full record, including custom
                 // fields, needs the second GetPkey call below.
                 string pkeyId = jsonResp.data.id;
                 resp = CryptlexApi.GetPkey(pkeyId);
                 jsonResp = JsonConvert.DeserializeObject<dynamic>(resp);
-                if (jsonResp.success) {
+                if ((bool)jsonResp.success) {
                     Dictionary<string, object> parameters = new Dictionary<string, object>();
 
                     // These IDs pair by position with the values on the next line. All three are
