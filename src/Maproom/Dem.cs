@@ -146,10 +146,9 @@ namespace SyviMex.Maproom
                     }
                 }
             }
-            // The file is saved while the bits are still locked. Unlock and dispose follow only
-            // after the save.
-            bitmap.Save(demImageUrl, ImageFormat.Png);
+            // The bits are unlocked before the save, so the written pixels reach the file.
             bitmap.UnlockBits(bmpData);
+            bitmap.Save(demImageUrl, ImageFormat.Png);
             bitmap.Dispose();
             return demImageUrl; 
 
@@ -454,10 +453,8 @@ namespace SyviMex.Maproom
             // rows-per-tile, so the last index in the mosaic lands at the top of the image.
             for (int y = ySize - 1; y >= 0; y--) // this is the mosaic y-index from top to bottom
             {
-                // Only the first tile row processed, index ySize - 1, writes the extra shared row.
-                // All other rows write step-sized blocks so that the shared edge is written once.
-                if (y == ySize - 1) targetSizeXY[1] = overlapXY[1] + unitXY[1]; // this last tile (bottom of world) has to accomodate both overlap units, along y
-                else targetSizeXY[1] = overlapXY[1]; // all other tiles don't have to cover the upper overlap unit, along y
+                // Every tile row writes both its shared rows; a shared row is written twice with the same values.
+                targetSizeXY[1] = overlapXY[1] + unitXY[1];
                 // Row lengths can differ, so the count is read per row rather than from xSize.
                 for (int x = 0; x < demImageUrls.GetRow(y).Count; x++) // this is not a constant count as the poles have single tile rows
                 {
@@ -466,16 +463,14 @@ namespace SyviMex.Maproom
                     Bitmap subsetBitmap = new Bitmap(demImageUrl);
                     Rectangle subsetRect = new Rectangle(0, 0, subsetBitmap.Width, subsetBitmap.Height);
                     BitmapData subsetData = subsetBitmap.LockBits(subsetRect, ImageLockMode.ReadWrite, subsetBitmap.PixelFormat);
-                    if (x == 0) targetSizeXY[0] = overlapXY[0] + unitXY[0]; // first column of tiles must cover two overlap units, along x
-                    else targetSizeXY[0] = overlapXY[0]; // remaining columns cover only one overlap unit, along x
+                    targetSizeXY[0] = overlapXY[0] + unitXY[0]; // every tile covers both its shared columns, along x
                     int[] mosaic = new int[2]; // the position to write in the mosaic image
                     Byte[] sampleBytes = new Byte[2]; // a dem byte placeholder for sampling a data pixel
                     for (int u = 0; u < targetSizeXY[1]; u++) // along y within each subset (tile) bitmap
                     {
                         byte* subsetRow = (byte*)subsetData.Scan0 + (u * subsetData.Stride);
-                        // This uses the current targetSizeXY[1] both as block height and as
-                        // stride. Changing the per-row height shifts every later block.
-                        mosaic[0] = ((ySize - 1 - y) * targetSizeXY[1]) + u;  // reprojection reads the mosaic from top to bottom, while the html mosaic is laid out south-up
+                        // Tile rows are one step (overlap) apart, whatever the block height.
+                        mosaic[0] = ((ySize - 1 - y) * overlapXY[1]) + u;  // reprojection reads the mosaic from top to bottom, while the html mosaic is laid out south-up
                         for (int v = 0; v < targetSizeXY[0]; v++) // along x within each subset (tile) bitmap
                         {
                             // Green holds the low byte and blue the high byte. Swapping them into
@@ -484,7 +479,7 @@ namespace SyviMex.Maproom
                             sampleBytes[1] = subsetRow[(v * bytes)];
                             // The column byte offset is x * step * 3 plus v * 3. Each tile starts
                             // one step to the right of the previous one.
-                            mosaic[1] = (x * targetSizeXY[0] * bytes) + (v * bytes);  // we are going to write a two-byte value to two bytes in each color channel
+                            mosaic[1] = (x * overlapXY[0] * bytes) + (v * bytes);  // we are going to write a two-byte value to two bytes in each color channel
                             mosaicRows[mosaic[0]][mosaic[1]] = sampleBytes[1]; // write big endian
                             mosaicRows[mosaic[0]][mosaic[1] + 1] = sampleBytes[0];
                             // The red channel goes from the tile marker to this value, so
@@ -496,8 +491,8 @@ namespace SyviMex.Maproom
                     subsetBitmap.Dispose();
                 }
             }
-            mosaicBitmap.Save(tempDemPath, ImageFormat.Png);
             mosaicBitmap.UnlockBits(bmpData);
+            mosaicBitmap.Save(tempDemPath, ImageFormat.Png);
             mosaicBitmap.Dispose();
             return tempDemPath;
         }
