@@ -131,6 +131,9 @@ namespace Maproom.Tests
             string response;
             Assert.False(CryplexApiExtensions.UpdateDateOnKey("AAAA-BBBB", "2028-01-01", out response));
             Assert.Contains("No licence server answered", response);
+
+            // The release service is named in the code and is out of reach here.
+            Assert.Throws<AggregateException>(() => new WebApi().GetLatestRelease("AAAA-BBBB"));
         }
     }
 }
