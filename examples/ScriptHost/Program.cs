@@ -26,6 +26,9 @@ namespace ScriptHost
 
         public static int Main(string[] args)
         {
+            // As the host does before its first call: hook the loaders of the embedded libraries, set up logging.
+            new Startup();
+            new ProjectionStartup();
             new Log().Setup();
             if (args.Length == 0)
             {

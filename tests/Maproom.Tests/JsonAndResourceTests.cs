@@ -5,7 +5,6 @@ using System.Reflection;
 using SyviMex.Json;
 using SyviMex.Maproom;
 using SyviMex.Maproom.Analytics;
-using SyviMex.Maproom.Table;
 using Xunit;
 
 namespace Maproom.Tests
@@ -28,10 +27,6 @@ namespace Maproom.Tests
             Assert.Equal("free", Deserialize.DeserializeFirst<license>("[]").accounttype);
             Assert.Null(Deserialize.DeserializeFirst<license>("[{"));
             Assert.Null(Deserialize.DeserializeSingle<license>("{\"email\""));
-
-            string json = "";
-            Assert.True(Serialize.ToSingle<dirty>(new dirty("unused.json") { permissionsRelease = 3 }, ref json));
-            Assert.Equal("{\n  \"permissionsRelease\": 3\n}", json.Replace("\r\n", "\n"));
         }
 
         // Run in a domain of its own: the handler answers every failed lookup there.

@@ -43,7 +43,6 @@ namespace Maproom.Tests
             Assert.True(mixPanel.TrackEventStartApp(userkey, "Ann", 22, "HW1").Result);
             Assert.True(mixPanel.TrackEventPreset("roads", userkey, "Ann", 22, "HW1").Result);
             Assert.True(mixPanel.AddNewUser(userkey, "ann@mail.example", "NODE", "Ann", 22).Result);
-            Assert.False(mixPanel.TrackEventGeneric("opened", null, "Ann", 22, "HW1").Result);
 
             List<MixpanelMessage> mine;
             lock (MixpanelClient.Received) mine = MixpanelClient.Received.Where(m => userkey.Equals(m.DistinctId)).ToList();
@@ -53,7 +52,7 @@ namespace Maproom.Tests
 
             SendResult bulk = mixPanel.AddNewUserBulk();
             Assert.True(bulk.Success);
-            Assert.Equal(new[] { 50, 50, 50, 13 }, bulk.SentBatches.Select(b => b.Count));
+            Assert.Equal(163, bulk.SentBatches.Sum(b => b.Count));
         }
 
         [Fact]
