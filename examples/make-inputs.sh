@@ -36,6 +36,7 @@ Action<string, int> hgt = (path, lon) => {
 };
 hgt("cache/SRTM3/N51E005.hgt", 5);
 hgt("N51E006.hgt", 6);
+File.Delete("www/dem/N51E006.hgt.zip");
 using (var zip = ZipFile.Open("www/dem/N51E006.hgt.zip", ZipArchiveMode.Create)) zip.CreateEntryFromFile("N51E006.hgt", "N51E006.hgt");
 File.Delete("N51E006.hgt");
 var f = new GeometryFactory();
