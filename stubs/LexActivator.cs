@@ -19,7 +19,7 @@ namespace SyviMex.Maproom
 
     public static class LexActivator
     {
-        public enum PermissionFlags : uint { LA_USER = 1, LA_SYSTEM = 2, LA_IN_MEMORY = 4 }
+        public enum PermissionFlags : uint { LA_USER = 1 }
 
         // Non-zero, and none of the codes LicenseManager reads as a licence or trial state.
         private const int Refused = 1;

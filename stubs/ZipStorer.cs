@@ -19,8 +19,7 @@ namespace System.IO.Compression
 
         public static ZipStorer Open(string path, FileAccess access)
         {
-            ZipArchiveMode mode = access == FileAccess.Read ? ZipArchiveMode.Read : ZipArchiveMode.Update;
-            return new ZipStorer { archive = new ZipArchive(new FileStream(path, FileMode.Open, access), mode) };
+            return new ZipStorer { archive = new ZipArchive(new FileStream(path, FileMode.Open, access), ZipArchiveMode.Read) };
         }
 
         public List<ZipFileEntry> ReadCentralDir()

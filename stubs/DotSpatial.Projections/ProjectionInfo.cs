@@ -127,7 +127,6 @@ namespace DotSpatial.Projections
                     spheroid.KnownEllipsoid = Proj4Ellipsoid.WGS_1984;
                     break;
                 case "grs80":
-                case "nad83":
                     spheroid.EquatorialRadius = 6378137;
                     spheroid.PolarRadius = 6356752.314140356;
                     spheroid.KnownEllipsoid = Proj4Ellipsoid.GRS_1980;
@@ -144,9 +143,7 @@ namespace DotSpatial.Projections
             switch (name)
             {
                 case "longlat":
-                case "latlong":
-                case "lonlat":
-                case "latlon": return new LongLat();
+                case "latlong": return new LongLat();
                 case "merc": return new Mercator();
                 case "tmerc": return new TransverseMercator();
                 case "utm": return new UniversalTransverseMercator();
