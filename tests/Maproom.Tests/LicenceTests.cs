@@ -49,11 +49,13 @@ namespace Maproom.Tests
         }
 
         [Fact]
-        public void RefusedUserGetsAFreeLicenceWithThePermissionsOfTheCachedSet()
+        public void RefusedUserGetsAFreeLicenceWithTheNewerPermissionSetTheTableServiceNames()
         {
             using (var folder = new TempFolder())
+            using (var server = new LocalServer(r => Tuple.Create(200, EncryptedPermissionSets())))
             {
-                File.WriteAllBytes(folder.Combine("AllEncryptedPermissionSet.pms"), EncryptedPermissionSets());
+                StandIn.Table("YOUR_AIRTABLE_BASE_ID", "Permissionsets_64", "[{'id':'ps1','fields':{'permissionset_id':'set-1','release':1,'url':'" + server.Url + "old.pms'}},"
+                    + "{'id':'ps2','fields':{'permissionset_id':'set-2','release':2,'url':'" + server.Url + "sets.pms'}}]");
                 var manager = new LicenseManager(folder.Path);
                 manager.VerifyLicense();
                 var user = new User();
@@ -67,7 +69,9 @@ namespace Maproom.Tests
                 Assert.Equal(4, user.permissions.rastersize);
                 Assert.Equal(new[] { "OSMmapnik" }, user.permissions.rasterprovider.Select(r => r.name));
                 Assert.Contains("Issued a free license.", message);
-                Assert.Equal(0, user.permissionPackage.release);
+                Assert.Equal("set-2", user.permissionPackage.permissionset_id);
+                Assert.Equal(2, new dirty(folder.Combine("dirty.json")).permissionsRelease);
+                Assert.True(File.Exists(folder.Combine("AllEncryptedPermissionSet.pms")));
             }
         }
 
@@ -132,8 +136,10 @@ namespace Maproom.Tests
             Assert.False(CryplexApiExtensions.UpdateDateOnKey("AAAA-BBBB", "2028-01-01", out response));
             Assert.Contains("No licence server answered", response);
 
-            // The release service is named in the code and is out of reach here.
-            Assert.Throws<AggregateException>(() => new WebApi().GetLatestRelease("AAAA-BBBB"));
+            // The release service's stand-in refuses too: its reply names no release.
+            Assert.NotNull(StandIn.DataFolder);
+            Assert.Null(new WebApi().GetLatestRelease("AAAA-BBBB").version);
+            Assert.Throws<AggregateException>(() => new WebApi().ListReleases());
         }
     }
 }

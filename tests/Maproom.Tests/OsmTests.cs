@@ -79,7 +79,7 @@ namespace Maproom.Tests
         }
 
         [Fact]
-        public void OsmBoxWithoutQueryOrServerEndsInItsErrorText()
+        public void OsmBoxIsDownloadedWithItsElementsOnlyOrEndsInTheErrorTextWithoutAQuery()
         {
             using (var folder = new TempFolder())
             {
@@ -88,9 +88,17 @@ namespace Maproom.Tests
                 Assert.False(parser.GetOsmBox(folder.Path, new SwneD(51.1, 5.5, 51.25, 6), "undefined", out output));
                 Assert.Equal("No osm query specified", output);
 
-                // The public server is named in the code and is out of reach here.
-                Assert.False(parser.GetOsmBox(folder.Path, new SwneD(51.1, 5.5, 51.25, 6), "", out output));
-                Assert.EndsWith(parser.BuildOverpassQuery(new SwneD(51.1, 5.5, 51.25, 6), ""), output);
+                // Node 5 lies outside the box, and so do way 11 and the relation that holds only it.
+                File.WriteAllText(Path.Combine(StandIn.DataFolder, "osm.xml"), Xml.Replace("</osm>",
+                    "<node id='5' lat='52.5' lon='7'/><way id='11'><nd ref='5'/></way><relation id='21'><member type='way' ref='11' role='outer'/></relation></osm>"));
+                Assert.True(parser.GetOsmBox(folder.Path, new SwneD(51.1, 5.5, 51.25, 6), "", out output));
+                Assert.Equal(Path.Combine(folder.Path, "3dsMaxOSM.xml"), output);
+                parser.ParseOsm(output, Utm31, 5.9435, 51.2175);
+                Assert.Equal(new[] { "1" }, parser.getArrSolitaireNodeId());
+                Assert.Equal(new[] { "10" }, parser.getArrWayId());
+                Assert.Equal(new[] { "20" }, parser.getArrRelationId());
+                bool found;
+                Assert.Null(parser.getNode("5", out found));
             }
         }
     }
