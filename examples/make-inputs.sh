@@ -1,12 +1,14 @@
 #!/usr/bin/env bash
 # Makes the small inputs the README's example lines use, in the folder given (default
-# examples/inputs), and serves its www/ folder on http://127.0.0.1:8931 with python3's http.server.
+# examples/inputs), and serves its www/ folder on http://127.0.0.1:8931 with python3's http.server;
+# starts the stand-in for the servers named in the code (stubs/services) on 127.0.0.1:8932 with the
+# data folder services/, and trusts its certificate in the Mono store under config/.
 # Run it after building: it loads the built library for the Crypto of the permission set.
 set -euo pipefail
 here="$(cd "$(dirname "$0")" && pwd)"
 out="${1:-$here/inputs}"
 bin="$here/ScriptHost/bin/Debug/net48"
-mkdir -p "$out/www/dem" "$out/cache/SRTM3" "$out/session"
+mkdir -p "$out/www/dem" "$out/cache/SRTM3" "$out/session" "$out/services/YOUR_AIRTABLE_BASE_ID" "$out/services/YOUR_AIRTABLE_PERMISSION_BASE_ID"
 cd "$out"
 
 # Tiles of zoom 12 around lon 5.94, lat 51.22 (and the 1/0/0 tile the source test asks for), each
@@ -93,9 +95,36 @@ EOF
 
 echo '<kml xmlns="http://www.opengis.net/kml/2.2"><Placemark><Point><coordinates>5.9435,51.2175</coordinates></Point></Placemark></kml>' > building.kml
 
+# The table service's records: the permission base's tables, linked by record id, and the app base's
+# packages and permission sets (the newest one release above the cached set, which has none yet).
+cd services/YOUR_AIRTABLE_PERMISSION_BASE_ID
+echo '[{"id":"at1","fields":{"text":"OpenStreetMap contributors"}}]' > attribution.json
+echo '[{"id":"rp1","fields":{"name":"OSMmapnik","zoomlow":1,"zoomhigh":18,"isdem":false,"attribution":["at1"]}},
+ {"id":"rp2","fields":{"name":"Mapbox terrain","zoomlow":1,"zoomhigh":15,"isdem":true,"attribution":[]}}]' > rasterprovider.json
+echo '[{"id":"pr1","fields":{"name":"Roads","tag":"highway"}},{"id":"pr2","fields":{"name":"Buildings","tag":"building"}}]' > preset.json
+echo '[{"id":"pj1","fields":{"title":"UTM","projectionname":"utm"}},
+ {"id":"pj2","fields":{"title":"Mercator","projectionname":"mercator","centralmeridian":0,"centralmeridian static":true}}]' > projection.json
+echo '[{"id":"nl1","fields":{"name":"Buildings"}}]' > newlayer.json
+echo '[{"id":"ol1","fields":{"name":"Small box","maxedge":2000,"querytype":"box"}}]' > osmlimit.json
+echo '[{"id":"ac1","fields":{"name":"free","description":"Free account","rastersize":4,"rasterprovider":["rp1"],"preset":["pr1"],"projection":["pj1"],"newlayer":[],"osmlimit":["ol1"]}},
+ {"id":"ac2","fields":{"name":"pro","description":"Pro account","rastersize":64,"rasterprovider":["rp1","rp2"],"preset":["pr1","pr2"],"projection":["pj1","pj2"],"newlayer":["nl1"],"osmlimit":["ol1"]}}]' > accounts.json
+cd ../YOUR_AIRTABLE_BASE_ID
+echo '[{"id":"pk1","fields":{"package_id":"maproom-2.0","release":1,"url":"http://127.0.0.1:8931/maproom-2.0.zip"}},
+ {"id":"pk2","fields":{"package_id":"maproom-2.1","release":2,"url":"http://127.0.0.1:8931/maproom-2.1.zip","notes":"newest"}}]' > Packages.json
+echo '[{"id":"ps1","fields":{"permissionset_id":"permissions-1","release":1,"url":"http://127.0.0.1:8931/permissions.pms"}}]' > Permissionsets_64.json
+cd ../..
+# The OSM server's data: osm.xml's area and a building further east, outside the example's box.
+sed 's|</osm>|  <node id="5" lat="51.2150" lon="5.9700"/><node id="6" lat="51.2155" lon="5.9705"/><node id="7" lat="51.2150" lon="5.9710"/>\n  <way id="11"><nd ref="5"/><nd ref="6"/><nd ref="7"/><nd ref="5"/><tag k="building" v="yes"/></way>\n</osm>|' osm.xml > services/osm.xml
+
 if ! (exec 3<>/dev/tcp/127.0.0.1/8931) 2>/dev/null; then
   nohup python3 -m http.server 8931 --bind 127.0.0.1 --directory "$out/www" >/dev/null 2>&1 &
   echo "serving $out/www on http://127.0.0.1:8931/ (pid $!)"
   sleep 1
 fi
+if ! (exec 3<>/dev/tcp/127.0.0.1/8932) 2>/dev/null; then
+  nohup python3 "$here/../stubs/services/standin.py" 8932 "$out/services" >/dev/null 2>&1 &
+  echo "service stand-in on 127.0.0.1:8932 (pid $!)"
+  for i in 1 2 3 4 5 6 7 8 9 10; do (exec 3<>/dev/tcp/127.0.0.1/8932) 2>/dev/null && break; sleep 1; done
+fi
+XDG_CONFIG_HOME="$out/config" cert-sync --quiet --user "$out/services/standin.pem"
 echo "inputs in $out"
