@@ -136,7 +136,7 @@ namespace Maproom.Tests
             Assert.False(CryplexApiExtensions.UpdateDateOnKey("AAAA-BBBB", "2028-01-01", out response));
             Assert.Contains("No licence server answered", response);
 
-            // The release service's stand-in refuses too: its reply names no release.
+            // The release service's stand-in, started here, refuses too: its reply names no release.
             Assert.NotNull(StandIn.DataFolder);
             Assert.Null(new WebApi().GetLatestRelease("AAAA-BBBB").version);
             Assert.Throws<AggregateException>(() => new WebApi().ListReleases());
