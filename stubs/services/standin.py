@@ -138,7 +138,7 @@ class Proxy(BaseHTTPRequestHandler):
         parts = [urllib.parse.unquote(part) for part in url.path.split("/") if part]
         self.answer(*SERVICES[host](self, parts, urllib.parse.parse_qs(url.query), body))
 
-    do_POST = do_PATCH = do_DELETE = do_GET
+    do_POST = do_PATCH = do_GET
 
     def answer(self, status, content):
         text = content if isinstance(content, str) else json.dumps(content)

@@ -7,9 +7,10 @@ namespace Maproom.Tests
 {
     /// <summary>
     /// The stand-in of stubs/services for the servers named in the code, started once for the run on
-    /// a free port with a data folder made anew in the test output; it stops with the test process. The code reaches it as its proxy (HttpWebRequest through
-    /// the default proxy, HttpClient through https_proxy) and trusts its certificate through a Mono
-    /// trust store of its own (cert-sync --user under XDG_CONFIG_HOME).
+    /// a free port with a data folder made anew in the test output; it stops with the test process.
+    /// The code reaches it as its proxy (HttpWebRequest through the default proxy, HttpClient through
+    /// https_proxy) and trusts its certificate through a Mono trust store of its own (cert-sync
+    /// --user under XDG_CONFIG_HOME).
     /// </summary>
     public static class StandIn
     {
