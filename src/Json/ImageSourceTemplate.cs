@@ -130,12 +130,16 @@ namespace SyviMex.Json {
         }
 
         /// <summary>
-        /// The quadkey passed here is replaced inside PopulateUrlTemplate() by one built from the
-        /// current tile fields.
+        /// Sets tilex, tiley and zoomlevel from the quadkey, one level a digit, so the url is built
+        /// for the tile the quadkey names.
         /// </summary>
         public string PopulateUrlTemplate(string _quadkey) {
-            quadkey = _quadkey;
-            return PopulateUrlTemplate();
+            int x = 0, y = 0;
+            foreach (char digit in _quadkey) {
+                x = (x << 1) | ((digit - '0') & 1);
+                y = (y << 1) | ((digit - '0') >> 1);
+            }
+            return PopulateUrlTemplate(x, y, _quadkey.Length);
         }
 
         public string PopulateUrlTemplate(int _tilex, int _tiley, int _zoomlevel) {

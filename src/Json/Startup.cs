@@ -25,18 +25,22 @@ namespace SyviMex.Json {
         static Startup() {
             AppDomain.CurrentDomain.AssemblyResolve += AssemblyResolver;
         }
+        static Assembly newtonsoftLib;
         /// <summary>
-        /// Answers every failed assembly lookup with the embedded Newtonsoft library, whatever name
-        /// was requested. A missing resource makes the stream null.
+        /// Answers a failed lookup of Newtonsoft.Json with the embedded library, loaded once; any
+        /// other name is left to the other handlers. A missing resource makes the stream null.
         /// </summary>
         static Assembly AssemblyResolver(object sender, ResolveEventArgs args) {
+            if (new AssemblyName(args.Name).Name != "Newtonsoft.Json") return null;
+            if (newtonsoftLib != null) return newtonsoftLib;
             Assembly execAssembly = Assembly.GetExecutingAssembly();
             string resourceFile = "SyviMex.Maproom.Newtonsoft.Json.dll";
             Stream manifestResourceStream = execAssembly.GetManifestResourceStream(resourceFile);
             byte[] buffer = new byte[manifestResourceStream.Length];
             // A single Read call is relied on to fill the whole buffer.
             manifestResourceStream.Read(buffer, 0, buffer.Length);
-            Assembly newtonsoftLib = Assembly.Load(buffer);
+            manifestResourceStream.Dispose();
+            newtonsoftLib = Assembly.Load(buffer);
             return newtonsoftLib;
         }
 

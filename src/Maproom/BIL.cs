@@ -21,7 +21,6 @@ namespace SyviMex.Maproom
             {
                 height = BitConverter.ToInt16(byteBuffer, byteIndex);
                 if (height <= -32768) height = 0;
-                height += 32768;
             }
             return height;
         }

@@ -74,7 +74,7 @@ namespace SyviMex.Maproom
                         // An empty separator array makes Split break on whitespace, so "NROWS
                         // 3601" gives ["NROWS", "3601"].
                         string[] keyValue = headerLine.Split(new Char[] { }, StringSplitOptions.RemoveEmptyEntries);
-                        if (keyValue[0] == valueName)
+                        if (keyValue.Length > 0 && keyValue[0] == valueName)
                         {
                             return keyValue[1];
                         }
@@ -134,8 +134,9 @@ namespace SyviMex.Maproom
                             row[x * bytes + 1] = (byte)(pixelValue & 0xFF);
                             row[x * bytes + 2] = 217; // To distinguish successfully processed dems
                             // In stretch mode x advances twice per source value while byteIndex
-                            // advances once. Output columns 2k and 2k+1 both hold source column k.
-                            if (noverlap == 2) // copy the two source columns to three columns in the target png
+                            // advances once. Output columns 2k and 2k+1 both hold source column k;
+                            // the last source column fills only the last output column.
+                            if (noverlap == 2 && x + 1 < ncols) // copy the two source columns to three columns in the target png
                             {
                                 x++;
                                 row[x * bytes] = (byte)(pixelValue >> 8);
@@ -220,15 +221,21 @@ namespace SyviMex.Maproom
             bool result = false;
             Directory.CreateDirectory(targetFolder);
             ZipStorer zip = ZipStorer.Open(source, FileAccess.Read);
-            List<ZipStorer.ZipFileEntry> zipDir = zip.ReadCentralDir();
-            foreach (ZipStorer.ZipFileEntry entry in zipDir)
+            try
             {
-                if (Path.GetFileNameWithoutExtension(source) == entry.FilenameInZip)
+                List<ZipStorer.ZipFileEntry> zipDir = zip.ReadCentralDir();
+                foreach (ZipStorer.ZipFileEntry entry in zipDir)
                 {
-                    result = zip.ExtractFile(entry, Path.Combine(targetFolder, Path.GetFileNameWithoutExtension(source)));
+                    if (Path.GetFileNameWithoutExtension(source) == entry.FilenameInZip)
+                    {
+                        result = zip.ExtractFile(entry, Path.Combine(targetFolder, Path.GetFileNameWithoutExtension(source)));
+                    }
                 }
             }
-            zip.Close();
+            finally
+            {
+                zip.Close();
+            }
             return result;
         }
 
@@ -537,9 +544,8 @@ namespace SyviMex.Maproom
                         sampleBytes[0] = row[(x * bytes) + 1]; // sample the data as little-endian to force byteorder M (bigendian)
                         sampleBytes[1] = row[(x * bytes)];
                         UInt16 pixelValue = BitConverter.ToUInt16(sampleBytes, 0);
-                        // This subtracts 32768, while ConvertDemDataToImage adds 32767, so the two
-                        // offsets are not the same constant.
-                        pixelValue -= 32768;
+                        // This subtracts the 32767 that ConvertDemDataToImage adds.
+                        pixelValue -= 32767;
                         byteRowArray[(x * 2) + 1] = (Byte)(pixelValue >> 8);
                         byteRowArray[x * 2] = (Byte)(pixelValue & 0xFF);
                     }
@@ -768,16 +774,17 @@ namespace SyviMex.Maproom
                         targetLocation.lat = geoXY_float[geoIndex + 1];
                         sourcePixel = GetDemPixelCoordinate(targetLocation, pixelBottomLeft);
                         Byte pixelSize = 3;
-                        // Only in-bounds source pixels are sampled. Everything else gets the fill
-                        // value below.
-                        if (sourcePixel.Y >= 0 && sourcePixel.X >= 0 && sourcePixel.Y < mosaicBitmap.Height && sourcePixel.X < mosaicBitmap.Width)
+                        // Only source pixels whose right and upper neighbours, which the
+                        // interpolation reads too, are in bounds are sampled. Everything else gets
+                        // the fill value below.
+                        if (sourcePixel.Y >= 0 && sourcePixel.X >= 0 && sourcePixel.Y < mosaicBitmap.Height - 1 && sourcePixel.X < mosaicBitmap.Width - 1)
                         {
                             // Source pixel Y counts from the bottom, while bitmap rows count from
-                            // the top, so the row is Height minus Y. The next row down is used as
-                            // the second interpolation row.
-                            byte* sourceRow = byteRows[mosaicBitmap.Height - sourcePixel.Y];
-                            byte* sourceRow1 = byteRows[mosaicBitmap.Height - sourcePixel.Y];
-                            byte* sourceRow2 = byteRows[mosaicBitmap.Height - sourcePixel.Y + 1];
+                            // the top, so the row is Height - 1 - Y. The row above (Y + 1), which
+                            // fraction Y weights, is the first interpolation row.
+                            byte* sourceRow = byteRows[mosaicBitmap.Height - 1 - sourcePixel.Y];
+                            byte* sourceRow1 = byteRows[mosaicBitmap.Height - 2 - sourcePixel.Y];
+                            byte* sourceRow2 = byteRows[mosaicBitmap.Height - 1 - sourcePixel.Y];
                             PointF unit_xy = GetDemPixelCoordinateF(targetLocation, pixelBottomLeft);
 
                             UInt16 bilinearValue = BilinearInterpolate(sourceRow1, sourceRow2, unit_xy, sourcePixel, pixelSize);

@@ -61,7 +61,7 @@ namespace SyviMex.Maproom
 
             var allTasks = new List<Task>();
             // Five slots start free, so the loop blocks once five downloads are in flight.
-            var throttler = new Semaphore(5,10);
+            using var throttler = new Semaphore(5,10);
             foreach (var doc in doclist)
             {
                 throttler.WaitOne();

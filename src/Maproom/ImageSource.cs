@@ -295,13 +295,13 @@ namespace SyviMex.Maproom
 			string urlTemplate = template.PopulateUrlTemplate();
 			if (urlTemplate != null)
 			{
-				HttpWebRequest request = (HttpWebRequest)WebRequest.Create(urlTemplate);
-				request.Method = "GET";
-				request.Timeout = 10000;
-				request.UserAgent = "Maproom for 3dsMax mail at syvimex dot nl";
-
 				try
 				{
+					HttpWebRequest request = (HttpWebRequest)WebRequest.Create(urlTemplate);
+					request.Method = "GET";
+					request.Timeout = 10000;
+					request.UserAgent = "Maproom for 3dsMax mail at syvimex dot nl";
+
 					using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
 					{
 						// Any response that arrives without an exception counts as available,

@@ -65,6 +65,14 @@ namespace SyviMex.Maproom
         public static unsafe void DEV_interpolateImage(string imagepath, string outputpath, string interpolator)
         {
             Bitmap source = new Bitmap(imagepath);
+            // Any format other than 24bpp RGB and 32bpp ARGB is copied to 32bpp ARGB first, so
+            // every pixel has the blue, green and red bytes the loops below read.
+            if (source.PixelFormat != PixelFormat.Format24bppRgb && source.PixelFormat != PixelFormat.Format32bppArgb)
+            {
+                Bitmap loaded = source;
+                source = new Bitmap(loaded);
+                loaded.Dispose();
+            }
             Rectangle rectSource = new Rectangle(0, 0, source.Width, source.Height);
             BitmapData bmpSource = source.LockBits(rectSource, ImageLockMode.ReadWrite, source.PixelFormat);
 
@@ -72,8 +80,7 @@ namespace SyviMex.Maproom
             Rectangle targetSource = new Rectangle(0, 0, target.Width, target.Height);
             BitmapData bmpTarget = target.LockBits(targetSource, ImageLockMode.ReadWrite, target.PixelFormat);
 
-            // Any format other than 32bpp ARGB is handled as 3 bytes per pixel, so the loops only
-            // fit 24bpp images.
+            // 24bpp RGB has 3 bytes per pixel and 32bpp ARGB 4.
             byte pixelSize = 3;
             if (source.PixelFormat == PixelFormat.Format32bppArgb)
             {
@@ -109,8 +116,9 @@ namespace SyviMex.Maproom
 
                 for (int x = 0; x < source.Width; x++)
                 {
-                    // Determine source pixel coordinates
-                    PointF sourceCoords = new PointF(0.0f, 0.5f);
+                    // Determine source pixel coordinates: the target has the source's size, so
+                    // each target pixel lies on its source pixel and the fractions are 0.
+                    PointF sourceCoords = new PointF(0.0f, 0.0f);
 
                     if (pixelSize == 4)
                     {
@@ -125,10 +133,9 @@ namespace SyviMex.Maproom
                 }
             }
 
-            // Saves while the bits are still locked; the unlocks follow and the bitmaps are
-            // disposed only after that.
-            target.Save(outputpath, ImageFormat.Png);
+            // The bits are unlocked before the save, so the written pixels reach the file.
             target.UnlockBits(bmpTarget);
+            target.Save(outputpath, ImageFormat.Png);
             target.Dispose();
             source.UnlockBits(bmpSource);
             source.Dispose();

@@ -30,7 +30,7 @@ namespace SyviMex.Maproom
         public int GetSize(out int x, out int y)
         {
             y = tiles.Count;
-            x = tiles[0].Count;
+            x = tiles.Count > 0 ? tiles[0].Count : 0;
             return x * y;
         }
 
@@ -96,7 +96,7 @@ namespace SyviMex.Maproom
                 {
                     sb.Append(i).Append(" ")
                         .Append(j).Append(": ")
-                        .Append(row[i].ToString());
+                        .Append(row[i]?.ToString());
                     sb.AppendLine();
                 }
             }

@@ -51,7 +51,7 @@ namespace SyviMex.Maproom
             if ((permissionPackage.release > localDirtyObject.permissionsRelease) ||
                 !File.Exists(permissionsPath))
             {
-                var client = new WebClient();
+                using var client = new WebClient();
 
                 // Overwrites local packed permissionFile
                 data = client.DownloadData(permissionPackage.url);

@@ -69,7 +69,8 @@ namespace SyviMex.Maproom
             lat1 = DegToRad(lat1);
             lat2 = DegToRad(lat2);
 
-            double A = Math.Acos(Math.Sin(lat1) * Math.Sin(lat2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Cos(deltaLon));
+            // Rounding can take the cosine just past 1 for (nearly) equal points, so it is clipped.
+            double A = Math.Acos(Math.Max(-1, Math.Min(1, Math.Sin(lat1) * Math.Sin(lat2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Cos(deltaLon))));
 
             return A * earthR;
         }

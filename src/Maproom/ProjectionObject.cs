@@ -88,13 +88,13 @@ namespace SyviMex.Maproom
                     break;
                 case "cylindricalequalarea_30":
                     theInfo.Transform = new DotSpatial.Projections.Transforms.CylindricalEqualArea();
-                    theInfo.lat_ts = 0;
-                    theInfo.LatitudeOfOrigin = 30;
+                    theInfo.lat_ts = 30;
+                    theInfo.LatitudeOfOrigin = 0;
                     break;
                 case "cylindricalequalarea_45":
                     theInfo.Transform = new DotSpatial.Projections.Transforms.CylindricalEqualArea();
-                    theInfo.lat_ts = 0;
-                    theInfo.LatitudeOfOrigin = 45;
+                    theInfo.lat_ts = 45;
+                    theInfo.LatitudeOfOrigin = 0;
                     break;
                 case "kavrayskiy_7":
                     theInfo.Transform = new DotSpatial.Projections.Transforms.Kavraisky7();

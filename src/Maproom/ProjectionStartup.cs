@@ -15,8 +15,12 @@ namespace SyviMex.Maproom
             AppDomain.CurrentDomain.AssemblyResolve += AssemblyResolver;
         }
 
+        private static Assembly DotSpatialProjections;
+
         private static System.Reflection.Assembly AssemblyResolver(object sender, ResolveEventArgs args)
         {
+            if (new AssemblyName(args.Name).Name != "DotSpatial.Projections") return null;
+            if (DotSpatialProjections != null) return DotSpatialProjections;
             System.Reflection.Assembly executingAssembly = System.Reflection.Assembly.GetExecutingAssembly();
 
             string[] Names = executingAssembly.GetManifestResourceNames();
@@ -26,14 +30,14 @@ namespace SyviMex.Maproom
                 Console.WriteLine(Name);
             }
 
-            // Every failed resolution returns this embedded library whatever assembly was asked
-            // for; a missing resource makes stream null and throws.
+            // Only a failed lookup of DotSpatial.Projections gets here, and the library is loaded
+            // once; a missing resource makes stream null and throws.
             string thisExe = "SyviMex.Maproom.DotSpatial.Projections.dll";
             using (System.IO.Stream stream = executingAssembly.GetManifestResourceStream(thisExe))
             {
                 byte[] ba = new byte[stream.Length];
                 stream.Read(ba, 0, ba.Length);
-                Assembly DotSpatialProjections = Assembly.Load(ba);
+                DotSpatialProjections = Assembly.Load(ba);
                 return DotSpatialProjections;
             }
         }

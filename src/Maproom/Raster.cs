@@ -404,14 +404,14 @@ namespace SyviMex.Maproom
                                 // mosaic; the else branch uses a random green for other misses, so
                                 // the two kinds of gap can be told apart.
                                 sourceImageRowPointer[xSource * pixelSize + 2] = (byte)rand.Next(100, 256);
-                                sourceImageRowPointer[xSource * pixelSize + 3] = (byte)255;
+                                if (pixelSize == 4) sourceImageRowPointer[xSource * pixelSize + 3] = (byte)255;
                             }
                             else
                             { 
                                 sourceImageRowPointer[xSource * pixelSize] = (byte)30;
                                 sourceImageRowPointer[xSource * pixelSize + 1] = (byte)rand.Next(100, 256);
                                 sourceImageRowPointer[xSource * pixelSize + 2] = (byte)30;
-                                sourceImageRowPointer[xSource * pixelSize + 3] = (byte)255;
+                                if (pixelSize == 4) sourceImageRowPointer[xSource * pixelSize + 3] = (byte)255;
                             }
                         }
                     }
@@ -464,9 +464,9 @@ namespace SyviMex.Maproom
         {
             // found here: https://www.mapbox.com/help/access-elevation-data/
             UInt16 result;
-            // bgr holds bytes in memory order, so index 0 is blue and 2 is red. Blue 255 maps
-            // straight to Int16.MaxValue, 32767.
-            if (bgr[0] == 255)
+            // bgr holds bytes in memory order, so index 0 is blue and 2 is red. White, which
+            // holds no real height, maps straight to Int16.MaxValue, 32767.
+            if (bgr[0] == 255 && bgr[1] == 255 && bgr[2] == 255)
             {
                 result = (UInt16)Int16.MaxValue;
             }

@@ -74,8 +74,8 @@ namespace SyviMex.Maproom
         }
 
         /// <summary>
-        /// The cast truncates toward zero, and Abs plus the flag carry the sign. For example, lat
-        /// 43.7 and lon -81.2 give "n43_w081_1arc_v3.bil".
+        /// Names the tile holding the point by its south-west corner (the floor), and Abs plus the
+        /// flag carry the sign. For example, lat 43.7 and lon -81.2 give "n43_w082_1arc_v3.bil".
         /// </summary>
         public override string buildLocalDemDataFilename(GeoPoint theLocation)
         {
@@ -84,8 +84,8 @@ namespace SyviMex.Maproom
             if (theLocation.lat >= 0) nsflag = "n";
             if (theLocation.lon >= 0) ewflag = "e";
 
-            int croppedlat = Math.Abs((int)theLocation.lat);
-            int croppedlon = Math.Abs((int)theLocation.lon);
+            int croppedlat = Math.Abs((int)Math.Floor(theLocation.lat));
+            int croppedlon = Math.Abs((int)Math.Floor(theLocation.lon));
 
             return string.Format("{0}{1}_{2}{3}_1arc_v3.bil", nsflag, croppedlat.ToString("D2"), ewflag, croppedlon.ToString("D3")); // n43_w082_1arc_v3.bil
         }
@@ -186,19 +186,25 @@ namespace SyviMex.Maproom
             if (!targetRoot.EndsWith(Path.DirectorySeparatorChar.ToString()) && !targetRoot.EndsWith(Path.AltDirectorySeparatorChar.ToString()))
                 targetRoot += Path.DirectorySeparatorChar;
             ZipStorer zip = ZipStorer.Open(source, FileAccess.Read);
-            List<ZipStorer.ZipFileEntry> dir = zip.ReadCentralDir();
-            foreach (ZipStorer.ZipFileEntry entry in dir)
-                if (success == true)
-                { 
-                    string entryPath = Path.GetFullPath(Path.Combine(targetRoot, entry.FilenameInZip));
-                    if (!entryPath.StartsWith(targetRoot, StringComparison.OrdinalIgnoreCase))
-                    {
-                        success = false;
-                        continue;
+            try
+            {
+                List<ZipStorer.ZipFileEntry> dir = zip.ReadCentralDir();
+                foreach (ZipStorer.ZipFileEntry entry in dir)
+                    if (success == true)
+                    { 
+                        string entryPath = Path.GetFullPath(Path.Combine(targetRoot, entry.FilenameInZip));
+                        if (!entryPath.StartsWith(targetRoot, StringComparison.OrdinalIgnoreCase))
+                        {
+                            success = false;
+                            continue;
+                        }
+                        success = zip.ExtractFile(entry, entryPath); 
                     }
-                    success = zip.ExtractFile(entry, entryPath); 
-                }
-            zip.Close();
+            }
+            finally
+            {
+                zip.Close();
+            }
             return success;
         }
 

@@ -73,9 +73,9 @@ namespace SyviMex.Maproom
                 lonPrefix = "E";
             else
                 lonPrefix = "W";
-            // The cast truncates toward zero, so lat -22.3 gives "S22", not "S23"; callers are
-            // expected to pass the tile's south-west corner as whole degrees.
-            FilenameData = String.Format("{0}{1}{2}{3}.hgt", latPrefix, Math.Abs((int)theLocation.lat).ToString("D2"), lonPrefix, Math.Abs((int)theLocation.lon).ToString("D3"));
+            // The floor names the tile holding the point by its south-west corner, so lat -22.3
+            // gives "S23".
+            FilenameData = String.Format("{0}{1}{2}{3}.hgt", latPrefix, Math.Abs((int)Math.Floor(theLocation.lat)).ToString("D2"), lonPrefix, Math.Abs((int)Math.Floor(theLocation.lon)).ToString("D3"));
 
             return FilenameData;
         }

@@ -127,10 +127,11 @@ namespace SyviMex.Maproom
             }
             else
             { 
-                // A datatype holding "=" is treated as one key=value filter and inserted whole
-                // into the tag selector.
+                // A datatype holding "=" is treated as one key=value filter; key and value are
+                // quoted apart in the tag selector.
                 if (datatype.IndexOf("=") > -1)
             {
+                datatype = datatype.Replace("=", "\"=\"");
                 QueryString.AppendFormat("{0}?data=",overpassurl);
                 QueryString.AppendFormat("(way{0};>;)->.wBox;", bbox);
                 QueryString.AppendFormat("(node{0};>;)->.nBox;", bbox);
@@ -265,7 +266,7 @@ namespace SyviMex.Maproom
             this.wayDict = new Dictionary<string, osmway>();
             this.relationDict = new Dictionary<string, osmrelation>();
             this.arrWayId = new List<string>();
-            // arrSolitaireNodeId is not reset here, so ids from a previous parse stay in it.
+            this.arrSolitaireNodeId = new List<string>();
             this.arrRelationId = new List<string>();
 
             Stopwatch stopWatch = new Stopwatch();
@@ -397,8 +398,8 @@ namespace SyviMex.Maproom
                 rel.part.Add(PartMember.Value);
 
             XmlNodeList tagNodeList = relationNode.SelectNodes("tag");
-            // A relation without tags has its id removed from the way id list.
-            if (tagNodeList.Count == 0) this.arrWayId.Remove(rel.id);
+            // A relation without tags has its id removed from the relation id list.
+            if (tagNodeList.Count == 0) this.arrRelationId.Remove(rel.id);
             foreach (XmlNode tag in tagNodeList)
             {
                 rel.tag.Add(tag.Attributes["k"].Value, tag.Attributes["v"].Value);

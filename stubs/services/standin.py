@@ -36,13 +36,13 @@ lock = threading.Lock()
 
 def osm(request, parts, query, body):
     """Overpass: the elements of osm.xml in the query's first (s,w,n,e) box, only those with one of
-    its ["key"]s when it names any: nodes inside, ways touching it with all their nodes, and the
-    relations holding such a way."""
+    its ["key"]s or ["key"="value"]s when it names any: nodes inside, ways touching it with all
+    their nodes, and the relations holding such a way."""
     data = query.get("data", [""])[0]
     s, w, n, e = map(float, re.search(r"\(([-\d.]+),([-\d.]+),([-\d.]+),([-\d.]+)\)", data).groups())
-    keys = set(re.findall(r'\["([^"]+)"\]', data))
+    keys = set(re.findall(r'\["([^"]+)"(?:="([^"]*)")?\]', data))
     root = ET.parse(os.path.join(folder, "osm.xml")).getroot()
-    tagged = lambda element: not keys or any(tag.get("k") in keys for tag in element.iter("tag"))
+    tagged = lambda element: not keys or any({(tag.get("k"), ""), (tag.get("k"), tag.get("v"))} & keys for tag in element.iter("tag"))
     nodes = {node.get("id"): node for node in root.iter("node")}
     inside = {i for i, node in nodes.items() if s <= float(node.get("lat")) <= n and w <= float(node.get("lon")) <= e}
     ways = [way for way in root.iter("way") if tagged(way) and any(nd.get("ref") in inside for nd in way.iter("nd"))]

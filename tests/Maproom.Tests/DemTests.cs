@@ -119,7 +119,7 @@ namespace Maproom.Tests
         public void Srtm1NamesBytesHeaderAndPixels()
         {
             var dem = new SRTM1();
-            Assert.Equal("n43_w081_1arc_v3.bil", dem.buildLocalDemDataFilename(new GeoPoint(-81.2, 43.7)));
+            Assert.Equal("n43_w082_1arc_v3.bil", dem.buildLocalDemDataFilename(new GeoPoint(-81.2, 43.7)));
             Assert.Equal("n43_w081_1arc_v3_bil.zip", dem.buildRemoteDemFilename("n43_w081_1arc_v3.bil"));
             Assert.Equal(258, dem.ParseDemBytes(new byte[] { 0x02, 0x01 }, 0, 2, "I", "SIGNEDINT"));
             Assert.Equal(0, dem.ParseDemBytes(new byte[] { 0x00, 0x80 }, 0, 2, "I", "SIGNEDINT"));

@@ -65,6 +65,7 @@ namespace Maproom.Tests
                 var source = new ImageSource(folder.Path);
                 source.AddUserTemplate(new ImageSourceTemplate("Good", "tiles", server.Url + "ok/{mapid}/{zoomlevel}/{tilex}/{tiley}.png?key={token}"));
                 source.AddUserTemplate(new ImageSourceTemplate("Refusing", server.Url + "no/{zoomlevel}/{tilex}/{tiley}.png"));
+                source.AddUserTemplate(new ImageSourceTemplate("Relative", "tiles/{zoomlevel}/{tilex}/{tiley}.png"));
 
                 ImageSourceTemplate template;
                 Assert.True(source.GetUrlTemplate("Good", "secret", out template));
@@ -73,6 +74,9 @@ namespace Maproom.Tests
 
                 Assert.False(source.GetUrlTemplate("Refusing", "", out template));
                 Assert.EndsWith("invalid token", template.message);
+
+                Assert.False(source.GetUrlTemplate("Relative", "", out template));
+                Assert.StartsWith("Invalid URI", template.message);
             }
         }
 

@@ -29,30 +29,43 @@ namespace Maproom.Tests
             Assert.Null(Deserialize.DeserializeSingle<license>("{\"email\""));
         }
 
-        // Run in a domain of its own: the handler answers every failed lookup there.
+        // Run in a domain whose folder holds only the library and the tests, so the embedded
+        // assembly can come only from the handler.
         private static void LoadThroughResolver()
         {
-            Type startup = Type.GetType((string)AppDomain.CurrentDomain.GetData("startup"));
-            Activator.CreateInstance(startup);
-            AppDomain.CurrentDomain.SetData("loaded", Assembly.Load("NoSuchAssembly").GetName().Name);
+            AppDomain domain = AppDomain.CurrentDomain;
+            Activator.CreateInstance(Type.GetType((string)domain.GetData("startup")));
+            Assembly loaded = Assembly.Load((string)domain.GetData("embedded"));
+            domain.SetData("loaded", loaded.GetName().Name);
+            domain.SetData("once", ReferenceEquals(loaded, Assembly.Load((string)domain.GetData("embedded"))));
+            try { Assembly.Load("NoSuchAssembly"); }
+            catch (FileNotFoundException) { domain.SetData("other", "not found"); }
         }
 
         [Theory]
         [InlineData(typeof(Startup), "Newtonsoft.Json")]
         [InlineData(typeof(ProjectionStartup), "DotSpatial.Projections")]
         [InlineData(typeof(MixPanel), "Mixpanel")]
-        public void ResolverLoadsItsEmbeddedAssembly(Type startup, string embedded)
+        public void ResolverLoadsItsEmbeddedAssemblyOnceAndNoOther(Type startup, string embedded)
         {
-            AppDomain domain = AppDomain.CreateDomain("resolver", null, AppDomain.CurrentDomain.SetupInformation);
-            try
+            using (var folder = new TempFolder())
             {
-                domain.SetData("startup", startup.AssemblyQualifiedName);
-                domain.DoCallBack(LoadThroughResolver);
-                Assert.Equal(embedded, domain.GetData("loaded"));
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
+                foreach (Assembly assembly in new[] { startup.Assembly, typeof(JsonAndResourceTests).Assembly })
+                    File.Copy(assembly.Location, folder.Combine(Path.GetFileName(assembly.Location)));
+                AppDomain domain = AppDomain.CreateDomain("resolver", null, new AppDomainSetup { ApplicationBase = folder.Path });
+                try
+                {
+                    domain.SetData("startup", startup.AssemblyQualifiedName);
+                    domain.SetData("embedded", embedded);
+                    domain.DoCallBack(LoadThroughResolver);
+                    Assert.Equal(embedded, domain.GetData("loaded"));
+                    Assert.Equal(true, domain.GetData("once"));
+                    Assert.Equal("not found", domain.GetData("other"));
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                }
             }
         }
     }

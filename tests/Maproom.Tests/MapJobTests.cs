@@ -78,5 +78,33 @@ namespace Maproom.Tests
                 }
             }
         }
+
+        [Fact]
+        public void ResamplingAnImageToItsOwnSizeKeepsEveryPixel()
+        {
+            // 32bpp RGB has four bytes a pixel, none of them alpha.
+            foreach (PixelFormat format in new[] { PixelFormat.Format24bppRgb, PixelFormat.Format32bppRgb })
+                using (var folder = new TempFolder())
+                {
+                    string input = folder.Combine("in.bmp"), output = folder.Combine("out.png");
+                    using (var bitmap = new Bitmap(2, 2, format))
+                    {
+                        for (int i = 0; i < 4; i++) bitmap.SetPixel(i % 2, i / 2, TileColour(i, i + 1));
+                        bitmap.Save(input, ImageFormat.Bmp);
+                    }
+                    Interpolation.DEV_interpolateImage(input, output, "bilinear");
+                    using (var result = new Bitmap(output))
+                        for (int i = 0; i < 4; i++)
+                            Assert.Equal(TileColour(i, i + 1).ToArgb(), result.GetPixel(i % 2, i / 2).ToArgb());
+                }
+        }
+
+        [Fact]
+        public void MapboxTerrainHeightComesFromAllThreeChannels()
+        {
+            // R 1, G 134, B 255 is 100095 tenths: 9.5 m above the -10000 m base, stored as 32767 + 9.
+            Assert.Equal(32776, new Raster().MapBoxRGB2Height(new byte[] { 255, 134, 1 }));
+            Assert.Equal(32767, new Raster().MapBoxRGB2Height(new byte[] { 255, 255, 255 }));
+        }
     }
 }

@@ -30,6 +30,8 @@ namespace Maproom.Tests
                 string path = folder.Combine("map.xml");
                 File.WriteAllText(path, Xml);
                 var parser = new OsmParser();
+                // A second parse starts every table anew.
+                parser.ParseOsm(path, Utm31, 5.9435, 51.2175);
                 parser.ParseOsm(path, Utm31, 5.9435, 51.2175);
 
                 Assert.Equal(new[] { "1" }, parser.getArrSolitaireNodeId());
@@ -70,7 +72,7 @@ namespace Maproom.Tests
                 parser.BuildOverpassQuery(box, ""));
 
             string filtered = parser.BuildOverpassQuery(box, "building=yes");
-            Assert.Contains("(way[\"building=yes\"](51.1,5.5,51.25,6);>;)->.Wcollection;", filtered);
+            Assert.Contains("(way[\"building\"=\"yes\"](51.1,5.5,51.25,6);>;)->.Wcollection;", filtered);
             Assert.EndsWith("(.collection; - .hole;)->.cropped;(.cropped; rel(bw););out qt;", filtered);
 
             string keys = parser.BuildOverpassQuery(box, "building, addr:street");

@@ -68,10 +68,20 @@ namespace Maproom.Tests
         }
 
         [Fact]
+        public void CylindricalEqualAreaVariantIsTrueToScaleAtItsStandardParallel()
+        {
+            var cea = new ProjectionObject("CylindricalEqualArea_30");
+            cea.BuildProjectionInfo();
+            double[] xy = { 180, 0 };
+            Reproject.ReprojectPoints(xy, new double[1], ProjectionInfo.FromProj4String(LonLat), cea.theInfo, 0, 1);
+            Assert.Equal(6378137 * System.Math.PI * System.Math.Cos(System.Math.PI / 6), xy[0], 3);
+        }
+
+        [Fact]
         public void GreatCircleDistanceOfOneDegreeAtTheEquator()
         {
             Assert.Equal(111319.491, library.GetGreatCircleDistance(0, 0, 1, 0), 3);
-            Assert.Equal(0, library.GetGreatCircleDistance(5, 51, 5, 51), 3);
+            Assert.Equal(0, library.GetGreatCircleDistance(5, -12, 5, -12), 3);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Maproom.Tests
             const string permissionBase = "YOUR_AIRTABLE_PERMISSION_BASE_ID";
             StandIn.Table(permissionBase, "attribution", "[{'id':'at1','fields':{'text':'OSM contributors'}}]");
             StandIn.Table(permissionBase, "rasterprovider", "[{'id':'rp1','fields':{'name':'OSMmapnik','zoomlow':1,'zoomhigh':18,'isdem':false,'attribution':['at1']}},"
-                + "{'id':'rp2','fields':{'name':'Mapbox terrain','zoomlow':1,'zoomhigh':15,'isdem':true,'attribution':[]}}]");
+                + "{'id':'rp2','fields':{'name':'Mapbox terrain','zoomlow':1,'zoomhigh':15,'isdem':true}}]");
             StandIn.Table(permissionBase, "preset", "[{'id':'pr1','fields':{'name':'roads','tag':'highway'}}]");
             StandIn.Table(permissionBase, "projection", "[{'id':'pj1','fields':{'title':'UTM','projectionname':'utm','centralmeridian':3,'centralmeridian static':true}}]");
             StandIn.Table(permissionBase, "newlayer", "[{'id':'nl1','fields':{'name':'Buildings'}}]");
@@ -42,6 +42,11 @@ namespace Maproom.Tests
             Assert.True(pro.projection.Single().centralmeridianStatic);
             Assert.Equal(2000, pro.osmlimit.Single().maxedge);
             Assert.Equal("Buildings", pro.newlayer.Single().name);
+            Assert.Empty(pro.rasterprovider[0].attribution);
+
+            Assert.Equal("roads", (string)Airtable.RetrieveRecordFields(permissionBase, "preset", "pr1", out bool failed)["fields"]["name"]);
+            Assert.Null(Airtable.RetrieveRecordFields(permissionBase, "preset", "pr9", out failed));
+            Assert.True(failed);
 
             AppPackage app = Airtable.GetLatestPackage().Result;
             Assert.Equal("maproom-3", app.package_id);
@@ -49,12 +54,12 @@ namespace Maproom.Tests
         }
 
         [Fact]
-        public void SubrecordIdsKeepTheirOrderDropUnknownIdsAndRepeatDuplicates()
+        public void SubrecordIdsKeepTheirOrderDropUnknownIdsAndRepeatDuplicatesAndAMissingFieldGivesNone()
         {
             var presets = new List<preset> { new preset { id = "a", name = "roads" }, new preset { id = "b", name = "rivers" } };
             JToken record = JObject.Parse("{\"id\":\"acc\",\"fields\":{\"preset\":[\"b\",\"x\",\"a\",\"b\"]}}");
             Assert.Equal(new[] { "rivers", "roads", "rivers" }, Airtable.MatchSubrecordIdsWithObjectFromlist("preset", record, presets).Select(p => p.name));
-            Assert.ThrowsAny<Exception>(() => Airtable.MatchSubrecordIdsWithObjectFromlist("osmlimit", record, presets));
+            Assert.Empty(Airtable.MatchSubrecordIdsWithObjectFromlist("osmlimit", record, presets));
         }
 
         [Fact]

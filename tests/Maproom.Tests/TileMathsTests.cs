@@ -51,6 +51,7 @@ namespace Maproom.Tests
             // x = 3 (011), y = 5 (101): y's bit adds 2, x's bit adds 1, most significant first.
             var template = new ImageSourceTemplate("quadkeys", "http://tiles.local/{quadkey}.png?z={zoomlevel}&x={tilex}&y={tiley}");
             Assert.Equal("http://tiles.local/213.png?z=3&x=3&y=5", template.PopulateUrlTemplate(3, 5, 3));
+            Assert.Equal("http://tiles.local/30.png?z=2&x=2&y=2", template.PopulateUrlTemplate("30"));
             Assert.Equal(Path.Combine("cache", "Raster", "server", "3", "213.png"), Tiles.CreateLocalTileFilepath(3, 5, 3, "cache", "server"));
         }
 

@@ -48,15 +48,19 @@ namespace SyviMex.Maproom.Analytics
             System.AppDomain.CurrentDomain.AssemblyResolve += AssemblyResolver;
         }
 
+        private static Assembly mixpanelAssembly;
+
         /// <summary>
         /// The runtime calls this only after its normal lookup has failed. It is subscribed on the
         /// whole AppDomain, so failed lookups from the host application and from other libraries
-        /// reach it as well, not only lookups for Mixpanel. args.Name is never read, so every
-        /// request that gets here is answered with the same embedded image. Any change to this
-        /// method affects assembly loading for the entire host process, not just this class.
+        /// reach it as well, not only lookups for Mixpanel. Only a request for Mixpanel is answered
+        /// with the embedded image; every other name gets null. Any change to this method affects
+        /// assembly loading for the entire host process, not just this class.
         /// </summary>
         private static Assembly AssemblyResolver(object sender, ResolveEventArgs args)
         {
+            if (new AssemblyName(args.Name).Name != "Mixpanel") return null;
+            if (mixpanelAssembly != null) return mixpanelAssembly;
             // GetExecutingAssembly is the assembly that contains this code, so the Mixpanel image
             // must be embedded in this project's own output, not in the host's or in a satellite.
             // The lookup below uses the manifest resource name exactly as written. If the file is
@@ -69,14 +73,15 @@ namespace SyviMex.Maproom.Analytics
             ////Load form Embedded Resources - This Function is not called if the Assembly is in the Application Folder
             var resources = thisAssembly.GetManifestResourceStream(name);
             // The buffer is sized to the full stream length, so the whole embedded assembly is
-            // held in memory at once before loading. The stream is not disposed here.
+            // held in memory at once before loading.
             var bytes = new byte[resources.Length];
             resources.Read(bytes, 0, bytes.Length);
+            resources.Dispose();
             // Assembly.Load on a byte array loads the image with no file path behind it. Code that
             // asks the Mixpanel assembly for its location or reads files beside it has no folder
-            // to work from. Each run of this handler makes a separate load from the bytes.
-            var assembly = System.Reflection.Assembly.Load(bytes);
-            return assembly;
+            // to work from. It is loaded once and kept, so every later request gets the same one.
+            mixpanelAssembly = System.Reflection.Assembly.Load(bytes);
+            return mixpanelAssembly;
         }
 
         // Create a preset
@@ -95,7 +100,7 @@ namespace SyviMex.Maproom.Analytics
             bool trackResult = await client.TrackAsync("Preset created", new
             {
                 distinct_id = userkey,
-                time = DateTime.UtcNow.ToString(),
+                time = DateTime.UtcNow,
                 PresetName = presetName,
                 UserName = name,
                 MaproomVersion = maproomVersion,

@@ -59,6 +59,7 @@ namespace SyviMex.Maproom.Table
             catch (WebException e)
             {
                 theResponseString = e.Message;
+                e.Response?.Close();
             }
             return theResponseString;
         }
@@ -89,14 +90,15 @@ namespace SyviMex.Maproom.Table
         }
 
         /// <summary>
-        /// Returns the whole parsed record, including its id, not only the fields object.
+        /// Returns the whole parsed record, including its id, not only the fields object, or null
+        /// when the request failed.
         /// </summary>
         public static JToken RetrieveRecordFields(string baseId, string tableName, string recordId, out bool hasexception)
         {
             var requestUrl = airtableHost + "/" + baseId + "/" + tableName + "/" + recordId;
             var httpWebRequest = CreateWebRequest("GET", requestUrl);
             var theResultString = ReadResponse(httpWebRequest, out hasexception);
-            JObject theResult = JObject.Parse(theResultString);
+            JObject theResult = hasexception ? null : JObject.Parse(theResultString);
             return theResult;
         }
 
@@ -185,13 +187,14 @@ namespace SyviMex.Maproom.Table
 
         /// <summary>
         /// Keeps the order of the linked ids, drops ids with no match in ObjectList and repeats
-        /// duplicated ids. Throws if the record lacks the field, because subrecordids is then null.
+        /// duplicated ids. A record without the field, which the service leaves out when it is empty,
+        /// gives an empty list.
         /// </summary>
         public static List<T> MatchSubrecordIdsWithObjectFromlist<T>(string fieldname, JToken subrecord, IList<T> ObjectList) where T : fieldbookItem
         {
             var subrecordids = (JArray)subrecord["fields"][fieldname];
             var theList = new List<T>();
-            foreach (JToken id in subrecordids)
+            foreach (JToken id in subrecordids ?? new JArray())
             {
                 var item = ObjectList.Where((i) => i.id == id.ToString()).FirstOrDefault();
                 if (item != null) theList.Add(item);

@@ -34,8 +34,8 @@ namespace SyviMex.Maproom.Web
 
             try
             {
-                // The response is read and discarded; the task completes without reporting success
-                // or failure to the caller.
+                // The response is read and discarded; a failure reaches the caller through the
+                // task.
                 using (HttpWebResponse httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync().ConfigureAwait(false))
                 {
                     using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
@@ -52,8 +52,8 @@ namespace SyviMex.Maproom.Web
             }
             catch (WebException ex)
             {
-                // Only HTTP-level errors carry a response; network failures leave it null and are
-                // swallowed here with nothing else done.
+                // Only HTTP-level errors carry a response; network failures leave it null. Either
+                // way the exception is passed on to the caller.
                 if (ex.Response != null)
                 {
                     using (var stream = new StreamReader(ex.Response.GetResponseStream()))
@@ -67,6 +67,7 @@ namespace SyviMex.Maproom.Web
 
                     }
                 }
+                throw;
             }
         }
         /// <summary>
@@ -101,8 +102,8 @@ namespace SyviMex.Maproom.Web
 
             try
             {
-                // As with sample data, the reply body is read but unused, so the caller cannot
-                // tell whether the order was accepted.
+                // As with sample data, the reply body is read but unused; a failure reaches the
+                // caller through the task.
                 using (HttpWebResponse httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync().ConfigureAwait(false))
                 {
                     using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
@@ -119,8 +120,7 @@ namespace SyviMex.Maproom.Web
             }
             catch (WebException ex)
             {
-                // WebExceptions are caught and dropped, so an error from the server ends the task
-                // normally without reaching the caller.
+                // WebExceptions are passed on, so an error from the server fails the task.
                 if (ex.Response != null)
                 {
                     using (var stream = new StreamReader(ex.Response.GetResponseStream()))
@@ -134,6 +134,7 @@ namespace SyviMex.Maproom.Web
 
                     }
                 }
+                throw;
             }
         }
 

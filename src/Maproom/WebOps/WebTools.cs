@@ -81,6 +81,7 @@ namespace SyviMex.Maproom.WebOps
                 // The framework's text is appended after the friendly reason so the raw cause is
                 // kept for diagnosis.
                 message = message + "\r\n" + ex.Message;
+                ex.Response?.Close();
             }
 
             return success;
@@ -117,6 +118,7 @@ namespace SyviMex.Maproom.WebOps
             catch (WebException ex)
             {
                 requestString = ex.Message;
+                ex.Response?.Close();
             }
 
             return requestString;
