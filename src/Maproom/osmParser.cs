@@ -244,6 +244,7 @@ namespace SyviMex.Maproom
             {
                 output = string.Format("{0}\r\n{1}\r\n{2}", ex.Message, ex.StackTrace, ex.Status);
                 output += QueryString;
+                ex.Response?.Close();
                 return false;
             }
 

@@ -346,6 +346,7 @@ namespace SyviMex.Maproom.Table
             catch (WebException e)
             {
                 Console.WriteLine(e);
+                e.Response?.Close();
                 // A failed request yields an AppPackage with default fields rather than null.
                 return new AppPackage {};
             }
@@ -385,9 +386,10 @@ namespace SyviMex.Maproom.Table
                 }
 
             }
-            catch (WebException)
+            catch (WebException e)
             {
                 // Returns a PermissionPackage with default fields and discards the exception.
+                e.Response?.Close();
                 return new PermissionPackage { };
             }
         }
