@@ -203,9 +203,10 @@ namespace SyviMex.Maproom
                     return response.StatusCode == HttpStatusCode.OK;
                 }
             }
-            catch
+            catch (Exception e)
             {
                 //Any exception will returns false.
+                (e as WebException)?.Response?.Close();
                 return false;
             }
         }
@@ -259,8 +260,9 @@ namespace SyviMex.Maproom
                 }
                 result = true;
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                (e as WebException)?.Response?.Close();
                 result = false;
             }
             return result;
