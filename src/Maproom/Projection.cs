@@ -59,7 +59,7 @@ namespace SyviMex.Maproom
             double[] z = new double[count];
             Array.Clear(z, 0, count);
             int index = 0;
-            double Y = swneXY.n - rowIndex * yStep; ;
+            double Y = swneXY.n - rowIndex * yStep;
 
             for (int j = 0; j < sizetarget.X; j++, index += 2)
             {

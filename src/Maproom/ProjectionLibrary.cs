@@ -62,9 +62,7 @@ namespace SyviMex.Maproom
         /// </summary>
         public double GetGreatCircleDistance(double lon1, double lat1, double lon2, double lat2)
         {
-            // deltaLat is computed but the formula uses only deltaLon and the two latitudes.
-            double deltaLat = DegToRad((double)(lat2 - lat1));
-            double deltaLon = DegToRad((double)(lon2 - lon1));
+            double deltaLon = DegToRad(lon2 - lon1);
 
             lat1 = DegToRad(lat1);
             lat2 = DegToRad(lat2);

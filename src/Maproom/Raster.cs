@@ -236,7 +236,6 @@ namespace SyviMex.Maproom
                 var interpolateMethod = GetInterpolateMethod(interpolator);
                 var pixelSourceMosaic = new Pixel();
                 var geoPoint = new PointD();
-                geoPoint = new PointD();
                 bool areaExceedsDateline = false;
                 Random rand = new Random();
 

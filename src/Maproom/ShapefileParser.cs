@@ -40,7 +40,6 @@ namespace SyviMex.Maproom
 
             // Fill the datatable
             fs.FillAttributes();
-            var theTable = fs.DataTable;
             Console.WriteLine(fs.ProjectionString);
             Console.WriteLine(fs.ProjectionString);
             // Vertices are read in the file's own projection, while the shift point is always

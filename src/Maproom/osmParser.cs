@@ -271,7 +271,6 @@ namespace SyviMex.Maproom
             this.arrRelationId = new List<string>();
 
             Stopwatch stopWatch = new Stopwatch();
-            Stopwatch stopWatch2 = new Stopwatch();
             stopWatch.Start();
 
             XmlDocument doc = new XmlDocument();
@@ -293,8 +292,8 @@ namespace SyviMex.Maproom
             // Coordinates are packed as lon,lat pairs, so node i sits at indices 2i and 2i+1.
             for (int i = 0; i < OsmNodeNodeList.Count; i++, j += 2)
             {
-                double ilon = Double.Parse(OsmNodeNodeList[i].Attributes["lon"].Value, CultureInfo.InvariantCulture); ; ;
-                double ilat = Double.Parse(OsmNodeNodeList[i].Attributes["lat"].Value, CultureInfo.InvariantCulture); ; ;
+                double ilon = Double.Parse(OsmNodeNodeList[i].Attributes["lon"].Value, CultureInfo.InvariantCulture);
+                double ilat = Double.Parse(OsmNodeNodeList[i].Attributes["lat"].Value, CultureInfo.InvariantCulture);
                 projectedNodes[j] = ilon;
                 projectedNodes[j + 1] = ilat;
                 Gpts[i] = new GeoPoint(lonlatOrigin);

@@ -321,11 +321,6 @@ namespace SyviMex.Maproom.Table
                 {
                     using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
                     {
-                        var settings = new JsonSerializerSettings()
-                        {
-                            NullValueHandling = NullValueHandling.Ignore,
-                            MissingMemberHandling = MissingMemberHandling.Ignore,
-                        };                        
                         string responseString = await streamReader.ReadToEndAsync().ConfigureAwait(false);
                         JObject theResult = JObject.Parse(responseString);
                         // Only WebException is caught. An empty records array or a missing release
@@ -366,11 +361,6 @@ namespace SyviMex.Maproom.Table
                 {
                     using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
                     {
-                        var settings = new JsonSerializerSettings()
-                        {
-                            NullValueHandling = NullValueHandling.Ignore,
-                            MissingMemberHandling = MissingMemberHandling.Ignore,
-                        };
                         string responseString = await streamReader.ReadToEndAsync().ConfigureAwait(false);
                         JObject theResult = JObject.Parse(responseString);
                         var permissionPackage = new PermissionPackage()

@@ -40,13 +40,7 @@ namespace SyviMex.Maproom.Web
                 {
                     using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
                     {
-                        JsonSerializerSettings settings = new JsonSerializerSettings
-                        {
-                            NullValueHandling = NullValueHandling.Ignore,
-                            MissingMemberHandling = MissingMemberHandling.Ignore
-                        };
-
-                        var responseString = await streamReader.ReadToEndAsync().ConfigureAwait(false);
+                        await streamReader.ReadToEndAsync().ConfigureAwait(false);
                     }
                 }
             }
@@ -58,13 +52,6 @@ namespace SyviMex.Maproom.Web
                 {
                     using (var stream = new StreamReader(ex.Response.GetResponseStream()))
                     {
-                        JsonSerializerSettings settings = new JsonSerializerSettings
-                        {
-                            NullValueHandling = NullValueHandling.Ignore,
-                            MissingMemberHandling = MissingMemberHandling.Ignore
-                        };
-
-
                     }
                 }
                 throw;
@@ -108,13 +95,7 @@ namespace SyviMex.Maproom.Web
                 {
                     using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
                     {
-                        JsonSerializerSettings settings = new JsonSerializerSettings
-                        {
-                            NullValueHandling = NullValueHandling.Ignore,
-                            MissingMemberHandling = MissingMemberHandling.Ignore
-                        };
-
-                        var responseString = await streamReader.ReadToEndAsync().ConfigureAwait(false);
+                        await streamReader.ReadToEndAsync().ConfigureAwait(false);
                     }
                 }
             }
@@ -125,13 +106,6 @@ namespace SyviMex.Maproom.Web
                 {
                     using (var stream = new StreamReader(ex.Response.GetResponseStream()))
                     {
-                        JsonSerializerSettings settings = new JsonSerializerSettings
-                        {
-                            NullValueHandling = NullValueHandling.Ignore,
-                            MissingMemberHandling = MissingMemberHandling.Ignore
-                        };
-
-
                     }
                 }
                 throw;
