@@ -110,7 +110,7 @@ namespace SyviMex.Maproom {
                 // latitude limit.
                 height = 200000000;
                 // determine width
-                firstBbo.lon = (double)(pTarget.CentralMeridian != null ? pTarget.CentralMeridian : firstBbo.lon);
+                firstBbo.lon = pTarget.CentralMeridian ?? firstBbo.lon;
                 firstBbo.lat = 0;
                 // Projecting the point 180 degrees east of the central meridian gives half the
                 // world width, so width is twice its x.

@@ -161,11 +161,11 @@ namespace SyviMex.Maproom
         // This function does work to get elevations from the bytedata. It needs testing to see whether the elevation numbers underneath the cursor are accurate.
         private ushort BandedGradient(int y) // set the color based on elevation, although it is so blocky
         {
-            if (y > 960) return (ushort)65535; // White for above 10,000 feet
-            else if (y > 720) return (ushort)49152; // Brown from shaded relief
-            else if (y > 480) return (ushort)32768; // Base color for non elevated, 0 elevation
-            else if (y > 240) return (ushort)16384; // Green from 0 to ~200 feet
-            else return (ushort)0;
+            if (y > 960) return 65535; // White for above 10,000 feet
+            else if (y > 720) return 49152; // Brown from shaded relief
+            else if (y > 480) return 32768; // Base color for non elevated, 0 elevation
+            else if (y > 240) return 16384; // Green from 0 to ~200 feet
+            else return 0;
         }
 
 
@@ -376,7 +376,7 @@ namespace SyviMex.Maproom
             {
                 for (int j = 0; j < xCount; j++) 
                 {
-                    string localDemDataFilename = (string)demDataFilenames.GetTile(j, i);
+                    string localDemDataFilename = demDataFilenames.GetTile(j, i);
                     imageFilename = buildLocalDemImageFilename(localDemDataFilename);
                     localDemImagePath = buildLocalDemFilepath(cacheRoot, demType, imageFilename);
                     if (File.Exists(localDemImagePath))
@@ -406,7 +406,7 @@ namespace SyviMex.Maproom
                     report.processed += 1;
                     report.message = String.Format("{0}: {1} dems downloaded", demType, report.processed);
                     // For example, 3 of 12 tiles gives (3 / 12) * 100 = 25 percent.
-                    backgroundWorkerDemReprojection.ReportProgress((int)(((float)report.processed / (float)report.total) * 100d), report);
+                    backgroundWorkerDemReprojection.ReportProgress((int)(((float)report.processed / report.total) * 100d), report);
                 }
             }
             return demImageFilenames;
@@ -426,7 +426,7 @@ namespace SyviMex.Maproom
             int[] unitXY = { 1, 1 };
             // This return happens before any bitmap is created, so ETOPO2 always uses the single
             // tile at (0, 0) as is.
-            if (demData.name == "ETOPO2") return (string)demImageUrls.GetTile(0, 0); // no mosaic required for ETOPO, it is a whole-world image
+            if (demData.name == "ETOPO2") return demImageUrls.GetTile(0, 0); // no mosaic required for ETOPO, it is a whole-world image
             // Overlap here means the step between tile origins. For example, with 3601-column
             // tiles the step is 3600.
             overlapXY[0] = targetSizeXY[0] - unitXY[0]; // total overlap = single row unit overlap per tile in row
@@ -467,7 +467,7 @@ namespace SyviMex.Maproom
                 // Row lengths can differ, so the count is read per row rather than from xSize.
                 for (int x = 0; x < demImageUrls.GetRow(y).Count; x++) // this is not a constant count as the poles have single tile rows
                 {
-                    string demImageUrl = (string)demImageUrls.GetTile(x, y);
+                    string demImageUrl = demImageUrls.GetTile(x, y);
                     if (!System.IO.File.Exists(demImageUrl)) continue; // We need to continue. We are done here, leaving the phony magenta pixels from the default bitmap color
                     Bitmap subsetBitmap = new Bitmap(demImageUrl);
                     Rectangle subsetRect = new Rectangle(0, 0, subsetBitmap.Width, subsetBitmap.Height);
@@ -797,7 +797,7 @@ namespace SyviMex.Maproom
 
                             // This grows linearly from 0 at the top row to nearly 190 at the
                             // bottom and affects only the debug image.
-                            double residualValue = ((float)y / (float)target_xy.Y) * 190; // slightly less than 200ft of numerical inaccuracy (probably due to parsing, not reprojection) 
+                            double residualValue = ((float)y / target_xy.Y) * 190; // slightly less than 200ft of numerical inaccuracy (probably due to parsing, not reprojection) 
                             byte[] byteBuffer2 = new Byte[2];
                             byteBuffer2[0] = sourceRow[(sourcePixel.X) * pixelSize + 1]; 
                             byteBuffer2[1] = sourceRow[(sourcePixel.X) * pixelSize];
@@ -816,7 +816,7 @@ namespace SyviMex.Maproom
                     report.message = String.Format("{0} pixels reprojected", report.processed);
                     // Progress is reported once per output row rather than per pixel, which keeps
                     // worker messages to one per row.
-                    backgroundWorkerDemReprojection.ReportProgress((int)(((float)report.processed / (float)report.total) * 100d), report);
+                    backgroundWorkerDemReprojection.ReportProgress((int)(((float)report.processed / report.total) * 100d), report);
                 }
                 tempBitmap.Save(tempDemPath, ImageFormat.Png);
                 tempBitmap.UnlockBits(tempData);

@@ -106,7 +106,7 @@ namespace SyviMex.Maproom
 
 			// ParseFromString fills an IList, which is turned back into a List so the class can
 			// add and remove entries.
-			return templates.Cast<ImageSourceTemplate>().ToList();
+			return templates.ToList();
 		}
 
 		// this will overwrite the existing file

@@ -15,20 +15,20 @@ namespace SyviMex.Maproom
         {
             // Nearest sample: the fractions are ignored and the pixel at (x, y) is returned as it
             // is.
-            byte* pPixelRow = (byte*)sourceByteRowArray[y];
+            byte* pPixelRow = sourceByteRowArray[y];
             return pPixelRow[(x * pixelSize) + pixelOffset];
         }
 
         public static unsafe byte Bilinear(byte*[] sourceByteRowArray, float fractionX, float fractionY, int imageWidth, int imageHeight, int x, int y, byte pixelSize, byte pixelOffset)
         {
-            byte* pSourceRow0 = (byte*)sourceByteRowArray[y];
-            byte* pSourceRow1 = (byte*)sourceByteRowArray[y];
+            byte* pSourceRow0 = sourceByteRowArray[y];
+            byte* pSourceRow1 = sourceByteRowArray[y];
             // On the last row the second row stays equal to the first, so nothing is read past the
             // image.
             if (y < imageHeight - 1)
             {
                 // Use next row if available
-                pSourceRow1 = (byte*)sourceByteRowArray[y + 1];
+                pSourceRow1 = sourceByteRowArray[y + 1];
             }
 
             int nextPixelOffset = 0;
@@ -106,7 +106,7 @@ namespace SyviMex.Maproom
             byte*[] sourceByteRowArray = new byte*[source.Height];
             for (int rowIndex = 0; rowIndex < source.Height; rowIndex++)
             {
-                sourceByteRowArray[rowIndex] = (byte*)((byte*)bmpSource.Scan0 + (rowIndex * bmpSource.Stride));
+                sourceByteRowArray[rowIndex] = (byte*)bmpSource.Scan0 + (rowIndex * bmpSource.Stride);
             }
 
             for (int y = 0; y < source.Height; y++)

@@ -245,7 +245,7 @@ namespace SyviMex.Maproom
                 // Width * pixelSize because of padding.
                 for (int rowIterator = 0; rowIterator < mosaicBitmapSource.Height; rowIterator++)
                 {
-                    sourceByteRowArray[rowIterator] = (byte*)(void*)dataSourceMosaic.Scan0 + (rowIterator * dataSourceMosaic.Stride);
+                    sourceByteRowArray[rowIterator] = (byte*)dataSourceMosaic.Scan0 + (rowIterator * dataSourceMosaic.Stride);
                 }
                 byte*[] targetbyteDiagnosticArray = new byte*[0];
                 if (makediagnosticImage)
@@ -253,7 +253,7 @@ namespace SyviMex.Maproom
                     targetbyteDiagnosticArray = new byte*[sourceMosaicDiagnostic.Height];
                     for (int rowIterator = 0; rowIterator < sourceMosaicDiagnostic.Height; rowIterator++)
                     {
-                        targetbyteDiagnosticArray[rowIterator] = (byte*)(void*)dataDiagnosticMosaic.Scan0 + (rowIterator * dataDiagnosticMosaic.Stride);
+                        targetbyteDiagnosticArray[rowIterator] = (byte*)dataDiagnosticMosaic.Scan0 + (rowIterator * dataDiagnosticMosaic.Stride);
                     }
                     Pixel diagnosticTileCount = new Pixel(sourceMosaicDiagnostic.Width / 256, sourceMosaicDiagnostic.Height / 256);
                     for (int diagTileX = 0; diagTileX < diagnosticTileCount.X; diagTileX++)
@@ -291,7 +291,7 @@ namespace SyviMex.Maproom
                     // indices 2*xSource and 2*xSource+1, which xPosition tracks. ySource and
                     // xSource index the target, not the mosaic.
                     double[] arrayDoubleTemp = sourceProj.InverseProjectRasterRow(swneXY, sizeProjectedImage, ySource, sourceProjection, targetProjection);
-                    byte* sourceImageRowPointer = (byte*)(void*)dataTarget.Scan0 + (ySource * dataTarget.Stride);
+                    byte* sourceImageRowPointer = (byte*)dataTarget.Scan0 + (ySource * dataTarget.Stride);
 
                     for (int xSource = 0, xPosition = 0; xSource < sizeProjectedImage.X; xSource++, xPosition += 2)
                     {
@@ -384,11 +384,11 @@ namespace SyviMex.Maproom
                             if (makediagnosticImage)
                             {
                                 // Marks sampled mosaic pixels: blue zeroed, green and red halved.
-                                targetbyteDiagnosticArray[pixelSourceMosaic.Y][pixelSourceMosaic.X * pixelSize] = (byte)0;
+                                targetbyteDiagnosticArray[pixelSourceMosaic.Y][pixelSourceMosaic.X * pixelSize] = 0;
                                 byte* greenByte = targetbyteDiagnosticArray[(pixelSourceMosaic.Y)] + ((pixelSourceMosaic.X) * pixelSize + 1);
-                                *greenByte = (byte)((int)((byte)(*greenByte)) / 2);
+                                *greenByte = (byte)(*greenByte / 2);
                                 byte* redByte = targetbyteDiagnosticArray[(pixelSourceMosaic.Y)] + ((pixelSourceMosaic.X) * pixelSize + 2);
-                                *redByte = (byte)((int)((byte)(*redByte)) / 2);
+                                *redByte = (byte)(*redByte / 2);
                             }
                         }
                         else
@@ -397,20 +397,20 @@ namespace SyviMex.Maproom
                             if (areaExceedsDateline)
                             {
                                 // Colour new tile pink
-                                sourceImageRowPointer[xSource * pixelSize] = (byte)50;
-                                sourceImageRowPointer[xSource * pixelSize + 1] = (byte)50;
+                                sourceImageRowPointer[xSource * pixelSize] = 50;
+                                sourceImageRowPointer[xSource * pixelSize + 1] = 50;
                                 // A random red of 100..255 marks wrapped points outside the
                                 // mosaic; the else branch uses a random green for other misses, so
                                 // the two kinds of gap can be told apart.
                                 sourceImageRowPointer[xSource * pixelSize + 2] = (byte)rand.Next(100, 256);
-                                if (pixelSize == 4) sourceImageRowPointer[xSource * pixelSize + 3] = (byte)255;
+                                if (pixelSize == 4) sourceImageRowPointer[xSource * pixelSize + 3] = 255;
                             }
                             else
                             { 
-                                sourceImageRowPointer[xSource * pixelSize] = (byte)30;
+                                sourceImageRowPointer[xSource * pixelSize] = 30;
                                 sourceImageRowPointer[xSource * pixelSize + 1] = (byte)rand.Next(100, 256);
-                                sourceImageRowPointer[xSource * pixelSize + 2] = (byte)30;
-                                if (pixelSize == 4) sourceImageRowPointer[xSource * pixelSize + 3] = (byte)255;
+                                sourceImageRowPointer[xSource * pixelSize + 2] = 30;
+                                if (pixelSize == 4) sourceImageRowPointer[xSource * pixelSize + 3] = 255;
                             }
                         }
                     }
@@ -514,10 +514,10 @@ namespace SyviMex.Maproom
             int row, col;
             for (row = 0; row < imageElevation.Height; row++)
             {
-                byte* sourceRow = (byte*)(void*)dataSource.Scan0 + (row * dataSource.Stride);
+                byte* sourceRow = (byte*)dataSource.Scan0 + (row * dataSource.Stride);
                 // Stride is in bytes while targetRow steps in UInt16, hence Stride / 2; a 48bpp
                 // pixel is three UInt16 words, so pixelSize 3 also indexes the target.
-                UInt16* targetRow = (UInt16*)(void*)dataTarget.Scan0 + (row * dataTarget.Stride / 2);
+                UInt16* targetRow = (UInt16*)dataTarget.Scan0 + (row * dataTarget.Stride / 2);
                 for (col = 0; col < imageElevation.Width; col++)
                 {
                     // The delegate receives the bytes in B,G,R order.

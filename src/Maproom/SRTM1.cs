@@ -271,7 +271,7 @@ namespace SyviMex.Maproom
                         {
                             // Stride is in bytes, so halving it gives the row offset in 16-bit
                             // units.
-                            ushort* pixelRow = (ushort*)((short*)d.Scan0 + (y * d.Stride / 2));
+                            ushort* pixelRow = (ushort*)d.Scan0 + (y * d.Stride / 2);
                             for (int x = 0; x < xSize; x++)
                             {
                                 var by = new Byte[2];
