@@ -77,8 +77,8 @@ namespace SyviMex.Maproom
             BitmapData bmpSource = source.LockBits(rectSource, ImageLockMode.ReadWrite, source.PixelFormat);
 
             Bitmap target = new Bitmap(source.Width, source.Height, source.PixelFormat);
-            Rectangle targetSource = new Rectangle(0, 0, target.Width, target.Height);
-            BitmapData bmpTarget = target.LockBits(targetSource, ImageLockMode.ReadWrite, target.PixelFormat);
+            Rectangle rectTarget = new Rectangle(0, 0, target.Width, target.Height);
+            BitmapData bmpTarget = target.LockBits(rectTarget, ImageLockMode.ReadWrite, target.PixelFormat);
 
             // 24bpp RGB has 3 bytes per pixel and 32bpp ARGB 4.
             byte pixelSize = 3;

@@ -147,9 +147,9 @@ namespace SyviMex.Maproom
             // zoom 14 that width is 4194304, giving 9.554 m/px at the equator and 4.777 at
             // latitude 60.
             int mapSize = (int)(256 * Math.Pow(2, zoomlevel));
-            double metersPerLat = 40075016.68557849;  // circumference of the earth at the equator in meters
+            double equatorCircumference = 40075016.68557849;  // circumference of the earth at the equator in meters
 
-            return Math.Cos(Math.PI * lat / 180) * metersPerLat / mapSize;
+            return Math.Cos(Math.PI * lat / 180) * equatorCircumference / mapSize;
         }
 
         public unsafe void SetPixelInTarget(byte* targetByteRow, byte*[] sourceByteRowArray, int xPixelCoord, 
@@ -269,8 +269,8 @@ namespace SyviMex.Maproom
                                 {
                                     for (int col = 0; col < 256; col++)
                                     {
-                                        byte* blueByteTile = targetbyteDiagnosticArray[(diagTileY * 256) + row] + ((diagTileX * 256 + col) * pixelSize + 2);
-                                        *blueByteTile = (byte)(*blueByteTile - 50);
+                                        byte* redByteTile = targetbyteDiagnosticArray[(diagTileY * 256) + row] + ((diagTileX * 256 + col) * pixelSize + 2);
+                                        *redByteTile = (byte)(*redByteTile - 50);
                                     }
                                 }
                             }
@@ -285,15 +285,14 @@ namespace SyviMex.Maproom
                 TileSystem.LatLongToPixelXY(0, 180, zoomLevel, out xMaxPixels, out yMaxPixels);
 
                 // loop through the target with linear iterators
-                for (int ySource = 0; ySource < sizeProjectedImage.Y; ySource++)
+                for (int yTarget = 0; yTarget < sizeProjectedImage.Y; yTarget++)
                 {
-                    // The row comes back as interleaved x,y pairs, so target pixel xSource reads
-                    // indices 2*xSource and 2*xSource+1, which xPosition tracks. ySource and
-                    // xSource index the target, not the mosaic.
-                    double[] arrayDoubleTemp = sourceProj.InverseProjectRasterRow(swneXY, sizeProjectedImage, ySource, sourceProjection, targetProjection);
-                    byte* sourceImageRowPointer = (byte*)dataTarget.Scan0 + (ySource * dataTarget.Stride);
+                    // The row comes back as interleaved x,y pairs, so target pixel xTarget reads
+                    // indices 2*xTarget and 2*xTarget+1, which xPosition tracks.
+                    double[] arrayDoubleTemp = sourceProj.InverseProjectRasterRow(swneXY, sizeProjectedImage, yTarget, sourceProjection, targetProjection);
+                    byte* targetImageRowPointer = (byte*)dataTarget.Scan0 + (yTarget * dataTarget.Stride);
 
-                    for (int xSource = 0, xPosition = 0; xSource < sizeProjectedImage.X; xSource++, xPosition += 2)
+                    for (int xTarget = 0, xPosition = 0; xTarget < sizeProjectedImage.X; xTarget++, xPosition += 2)
                     {
                         // Here is a serious conditional because we need to determine 'where' exactly the pixels are loaded. 
                         // That is because GetMap requests cross overs the 180 dateline and east.
@@ -306,7 +305,7 @@ namespace SyviMex.Maproom
                         // the mosaic offset below; 190 becomes -170.
                         areaExceedsDateline = false;
 
-                        // this is an array of 64 bit doubles: [x,y,x,y,x,y,x,y] making: (xSource, ySource)
+                        // this is an array of 64 bit doubles: [x,y,x,y,x,y,x,y] making: (xTarget, yTarget)
                         if (geoPoint.X > 180)
                         {
                             areaExceedsDateline = true;
@@ -380,7 +379,7 @@ namespace SyviMex.Maproom
                             // from pixelSourceMosaic.
                             PointF coordinatesFraction = GetRasterPixelCoordinateF(geoPoint.Y, geoPoint.X, zoomLevel);
 
-                            SetPixelInTarget(sourceImageRowPointer, sourceByteRowArray, xSource, interpolateMethod, coordinatesFraction, sizeProjectedImage, pixelSourceMosaic, pixelSize);
+                            SetPixelInTarget(targetImageRowPointer, sourceByteRowArray, xTarget, interpolateMethod, coordinatesFraction, sizeProjectedImage, pixelSourceMosaic, pixelSize);
                             if (makediagnosticImage)
                             {
                                 // Marks sampled mosaic pixels: blue zeroed, green and red halved.
@@ -397,20 +396,20 @@ namespace SyviMex.Maproom
                             if (areaExceedsDateline)
                             {
                                 // Colour new tile pink
-                                sourceImageRowPointer[xSource * pixelSize] = 50;
-                                sourceImageRowPointer[xSource * pixelSize + 1] = 50;
+                                targetImageRowPointer[xTarget * pixelSize] = 50;
+                                targetImageRowPointer[xTarget * pixelSize + 1] = 50;
                                 // A random red of 100..255 marks wrapped points outside the
                                 // mosaic; the else branch uses a random green for other misses, so
                                 // the two kinds of gap can be told apart.
-                                sourceImageRowPointer[xSource * pixelSize + 2] = (byte)rand.Next(100, 256);
-                                if (pixelSize == 4) sourceImageRowPointer[xSource * pixelSize + 3] = 255;
+                                targetImageRowPointer[xTarget * pixelSize + 2] = (byte)rand.Next(100, 256);
+                                if (pixelSize == 4) targetImageRowPointer[xTarget * pixelSize + 3] = 255;
                             }
                             else
                             { 
-                                sourceImageRowPointer[xSource * pixelSize] = 30;
-                                sourceImageRowPointer[xSource * pixelSize + 1] = (byte)rand.Next(100, 256);
-                                sourceImageRowPointer[xSource * pixelSize + 2] = 30;
-                                if (pixelSize == 4) sourceImageRowPointer[xSource * pixelSize + 3] = 255;
+                                targetImageRowPointer[xTarget * pixelSize] = 30;
+                                targetImageRowPointer[xTarget * pixelSize + 1] = (byte)rand.Next(100, 256);
+                                targetImageRowPointer[xTarget * pixelSize + 2] = 30;
+                                if (pixelSize == 4) targetImageRowPointer[xTarget * pixelSize + 3] = 255;
                             }
                         }
                     }

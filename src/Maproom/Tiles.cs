@@ -23,10 +23,10 @@ namespace SyviMex.Maproom
 
             pixelTopLeft.X = pixelbbox.w;
             pixelTopLeft.Y = pixelbbox.n;
-            int hor = tileIndexBbox.s - tileIndexBbox.n + 1;
-            int ver = tileIndexBbox.e - tileIndexBbox.w + 1;
+            int rowCount = tileIndexBbox.s - tileIndexBbox.n + 1;
+            int columnCount = tileIndexBbox.e - tileIndexBbox.w + 1;
 
-            // fix hor and ver count when bbox cross the map edge.
+            // fix rowCount and columnCount when bbox cross the map edge.
             if (swneLonLat.antipodal)
             {
                 int tileCountOneSide = (int)Math.Pow(2, zoomlevel);
@@ -34,10 +34,10 @@ namespace SyviMex.Maproom
                 // find fake number for tileIndex e
                 // This is needed to compute tilecount, for constructing the mosaic.
                 // we must have the mosaic complete, even if tiles are in pixeldimension fake.
-                ver = tileIndexBbox.e + (tileCountOneSide - tileIndexBbox.w) + 1;
+                columnCount = tileIndexBbox.e + (tileCountOneSide - tileIndexBbox.w) + 1;
                 // I have to get the tilecount right to get the mosaic complete.
             }
-            tileCount = hor * ver;
+            tileCount = rowCount * columnCount;
             return true;
         }
 
