@@ -48,9 +48,9 @@ namespace SyviMex.Maproom
             ProjectionInfo Source = ProjectionInfo.FromProj4String(pSourceString);
 
             double[] projectedPoint = { thePoint.x, thePoint.y };
-            double[] xg = new double[1];
+            double[] z = new double[1];
 
-            Reproject.ReprojectPoints(projectedPoint, xg, Source, Target, 0, 1);
+            Reproject.ReprojectPoints(projectedPoint, z, Source, Target, 0, 1);
             thePoint.lon = (projectedPoint[0]);
             thePoint.lat = (projectedPoint[1]);
         }

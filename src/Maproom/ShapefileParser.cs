@@ -28,10 +28,10 @@ namespace SyviMex.Maproom
             // Those shifts let the shape start from (0,0)
             double[] arrayDoubleShift = new double[] { shiftLon, shiftLat };
             // This one-element array carries the z value for the single point being reprojected.
-            double[] arrayDoubleShiftProjected = new double[1];
+            double[] shiftZ = new double[1];
 
             // This step will alter the content of the arrayDoubleShift array
-            Reproject.ReprojectPoints(arrayDoubleShift, arrayDoubleShiftProjected, sourceProjection, targetProjection, 0, 1);
+            Reproject.ReprojectPoints(arrayDoubleShift, shiftZ, sourceProjection, targetProjection, 0, 1);
 
             // Actual Proj4 trsfm comes later
 
@@ -50,25 +50,25 @@ namespace SyviMex.Maproom
             // now the File is open and we can access the content
             List<MaxShape> result = new List<MaxShape>();
             // Shapes keep file order here, unlike LoadShapefile2.
-            foreach (ShapeRange shapeinfo_ in fs.ShapeIndices)
+            foreach (ShapeRange shapeInfo in fs.ShapeIndices)
             {
                 MaxShape maxShape = new MaxShape();
                 // The line below will retrieve the recordnumber witch is not the name but shape1, shape2 etc.
-                maxShape.name = shapeinfo_.RecordNumber.ToString();
-                maxShape.type = shapeinfo_.ShapeType.ToString();
+                maxShape.name = shapeInfo.RecordNumber.ToString();
+                maxShape.type = shapeInfo.ShapeType.ToString();
                 // All parts of a shape go into one knot list, so part boundaries are not kept.
-                foreach (PartRange feature in shapeinfo_.Parts)
+                foreach (PartRange part in shapeInfo.Parts)
                 {
-                    foreach (Vertex knot in feature)
+                    foreach (Vertex vertex in part)
                     {
                         // Each vertex is projected in place and the projected shift is subtracted,
                         // so a vertex at the shift point lands at (0,0); the knot also keeps the
                         // unprojected X and Y.
-                        double[] u = new double[] { knot.X, knot.Y };
+                        double[] u = new double[] { vertex.X, vertex.Y };
                         double[] v = new double[1];
                         Reproject.ReprojectPoints(u, v, inputProjection, targetProjection, 0, 1);
                         maxShape.knots.Add(new Knot((u[0] - arrayDoubleShift[0]),
-                            (u[1] - arrayDoubleShift[1]) , knot.X, knot.Y));
+                            (u[1] - arrayDoubleShift[1]) , vertex.X, vertex.Y));
                     }
                 }
                 result.Add(maxShape);
@@ -119,23 +119,23 @@ namespace SyviMex.Maproom
 
             // Those shifts let the shape start from (0,0)
             double[] arrayDoubleShift = new double[] { shiftLon, shiftLat };
-            double[] arrayDoubleShiftProjected = new double[1];
+            double[] shiftZ = new double[1];
 
             // This step will alter the content of the arrayDoubleShift array
-            Reproject.ReprojectPoints(arrayDoubleShift, arrayDoubleShiftProjected, sourceProjection, targetProjection, 0, 1);
+            Reproject.ReprojectPoints(arrayDoubleShift, shiftZ, sourceProjection, targetProjection, 0, 1);
 
             // Actual Proj4 trsfm comes later
             ProjectionInfo inputProjection = ProjectionInfo.FromProj4String(fs.ProjectionString);
             // WGS84 to Web Mercator transform
 
             // now the File is open and we can access the content
-            bool isDBF = false;
+            bool hasCaption = false;
             var theTable = fs.DataTable;
 
             // Exact, case-sensitive caption match; without one, names fall back to record numbers.
             foreach (DataColumn column in theTable.Columns)
             {
-                if (column.Caption == theCaption) isDBF = true;
+                if (column.Caption == theCaption) hasCaption = true;
             }
 
             List<MaxShape> result = new List<MaxShape>();
@@ -144,7 +144,7 @@ namespace SyviMex.Maproom
             {
                 IFeature currentFeature = fs.GetFeature(i);
                 MaxShape maxShape = new MaxShape();
-                if (isDBF)
+                if (hasCaption)
                 {
                     maxShape.name = currentFeature.DataRow[theCaption].ToString();
                 }
@@ -155,8 +155,8 @@ namespace SyviMex.Maproom
                 maxShape.type = currentFeature.FeatureType.ToString();
                 // Coordinates holds every vertex of the feature, so multipart features also end up
                 // as one flat knot list.
-                IList<Coordinate> featureSet = currentFeature.Coordinates;
-                foreach (Coordinate vertex in featureSet)
+                IList<Coordinate> coordinates = currentFeature.Coordinates;
+                foreach (Coordinate vertex in coordinates)
                 {
                     double[] u = new double[] { vertex.X, vertex.Y };
                     double[] v = new double[1];

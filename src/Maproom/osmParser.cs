@@ -150,7 +150,7 @@ namespace SyviMex.Maproom
             {
                 // Otherwise datatype is a list of tag keys split on spaces and commas, each
                 // getting its own named sets.
-                List<string> A = new List<string>();
+                List<string> setPrefixes = new List<string>();
                 char[] delim = { ' ', ',' };
                 string[] strArr = datatype.Split(delim, StringSplitOptions.RemoveEmptyEntries);
                 QueryString.AppendFormat("{0}?data=", overpassurl);
@@ -162,21 +162,21 @@ namespace SyviMex.Maproom
                 {
                     // Colons are replaced because set names are built from the key; "addr:street"
                     // becomes the set prefix "addr_street".
-                    string tag2 = tag.Replace(":", "_");
-                    A.Add(tag2);
-                    QueryString.AppendFormat("(node[\"{0}\"]{1};)->.{2}Ncollection;",tag,bbox,tag2);
-                    QueryString.AppendFormat("(way[\"{0}\"]{1};>;)->.{2}Wcollection;", tag, bbox, tag2);
-                    QueryString.AppendFormat("(relation[\"{0}\"]{1};>;)->.{2}Rcollection;", tag, bbox, tag2);
-                    QueryString.AppendFormat("(.{0}Ncollection;.{0}Wcollection;.{0}Rcollection;)->.{0}collection;",tag2);
+                    string setPrefix = tag.Replace(":", "_");
+                    setPrefixes.Add(setPrefix);
+                    QueryString.AppendFormat("(node[\"{0}\"]{1};)->.{2}Ncollection;",tag,bbox,setPrefix);
+                    QueryString.AppendFormat("(way[\"{0}\"]{1};>;)->.{2}Wcollection;", tag, bbox, setPrefix);
+                    QueryString.AppendFormat("(relation[\"{0}\"]{1};>;)->.{2}Rcollection;", tag, bbox, setPrefix);
+                    QueryString.AppendFormat("(.{0}Ncollection;.{0}Wcollection;.{0}Rcollection;)->.{0}collection;",setPrefix);
                     // The ".hole" set is reused by every key, which is fine because each key's
                     // cropped set is computed right after its own hole.
-                    QueryString.AppendFormat("(.{0}collection; - .boxCollection;)->.hole;", tag2);
-                    QueryString.AppendFormat("(.{0}collection; - .hole;)->.{0}cropped;", tag2);
+                    QueryString.AppendFormat("(.{0}collection; - .boxCollection;)->.hole;", setPrefix);
+                    QueryString.AppendFormat("(.{0}collection; - .hole;)->.{0}cropped;", setPrefix);
                 }
                 QueryString.AppendFormat("(");
-                foreach (string tag in A)
+                foreach (string setPrefix in setPrefixes)
                 {
-                    QueryString.AppendFormat(".{0}cropped;",tag);
+                    QueryString.AppendFormat(".{0}cropped;",setPrefix);
                     QueryString.AppendFormat(" rel(bw);");
                 }
                 QueryString.AppendFormat(");out qt;");
