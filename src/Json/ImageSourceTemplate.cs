@@ -65,9 +65,9 @@ namespace SyviMex.Json {
             Init();
         }
 
-        public ImageSourceTemplate(string _name, string _utltemplate) {
+        public ImageSourceTemplate(string _name, string _urltemplate) {
             name = _name;
-            urltemplate = _utltemplate;
+            urltemplate = _urltemplate;
             Init();
         }
 
@@ -75,10 +75,10 @@ namespace SyviMex.Json {
         /// Init runs first here, so the passed mapid is not overwritten by the empty default; the
         /// other constructors set only fields Init leaves alone.
         /// </summary>
-        public ImageSourceTemplate(string _name, string _mapid, string _utltemplate) {
+        public ImageSourceTemplate(string _name, string _mapid, string _urltemplate) {
             Init();
             name = _name;
-            urltemplate = _utltemplate;
+            urltemplate = _urltemplate;
             mapid = _mapid;
         }
 

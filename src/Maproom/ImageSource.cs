@@ -112,7 +112,7 @@ namespace SyviMex.Maproom
 		// this will overwrite the existing file
 		public static void BuildSystemUrlTemplates(string filepath)
 		{
-			var bing_roads = new ImageSourceTemplate("Bing")
+			var bing_aerial = new ImageSourceTemplate("Bing")
 			{
 				// MapIds: Aerial, Road
 				// https://learn.microsoft.com/en-us/bingmaps/rest-services/imagery/get-imagery-metadata
@@ -121,7 +121,7 @@ namespace SyviMex.Maproom
 				subdomain = "t0"
 			};
 
-			var bing_label_roads = new ImageSourceTemplate("Bing Roads")
+			var bing_roads = new ImageSourceTemplate("Bing Roads")
 			{
 				// MapIds:	AerialWithLabelsOnDemand, Road
 				// https://learn.microsoft.com/en-us/bingmaps/rest-services/imagery/get-imagery-metadata
@@ -133,7 +133,7 @@ namespace SyviMex.Maproom
 			// This template has no map id argument, so the url holds only zoom and tile
 			// placeholders.
 			var osmmapnik = new ImageSourceTemplate("OSMmapnik", "http://a.tile.openstreetmap.org/{zoomlevel}/{tilex}/{tiley}.png");
-			var stameywatercolor = new ImageSourceTemplate("StamenWatercolor", "watercolor", "http://tile.stamen.com/{mapid}/{zoomlevel}/{tilex}/{tiley}.jpg");
+			var stamen_watercolor = new ImageSourceTemplate("StamenWatercolor", "watercolor", "http://tile.stamen.com/{mapid}/{zoomlevel}/{tilex}/{tiley}.jpg");
 			var stamen_toner = new ImageSourceTemplate("StamenToner", "toner", "http://tile.stamen.com/{mapid}/{zoomlevel}/{tilex}/{tiley}.png");
 			var stamen_toner_hybrid = new ImageSourceTemplate("StamenTonerHybrid", "toner-hybrid", "http://tile.stamen.com/{mapid}/{zoomlevel}/{tilex}/{tiley}.png");
 			var stamen_toner_lines = new ImageSourceTemplate("StamenTonerLines", "toner-lines", "http://tile.stamen.com/{mapid}/{zoomlevel}/{tilex}/{tiley}.png");
@@ -202,7 +202,7 @@ namespace SyviMex.Maproom
 
 			List<ImageSourceTemplate> imageSourceTemplates = new List<ImageSourceTemplate>()
 			{
-				bing_roads, bing_label_roads, osmmapnik, stameywatercolor,
+				bing_aerial, bing_roads, osmmapnik, stamen_watercolor,
 				stamen_toner, stamen_toner_hybrid, stamen_toner_lines, stamen_toner_background, stamen_toner_lite,
 				stamen_terrain, stamen_terrainbackground, stamen_terrainlabels, stamen_terrainlines,
 				arcgis_roads, arcgis_earth, arcgis_relief, arcgis_natgeo,

@@ -32,12 +32,12 @@ namespace SyviMex.Maproom
 
             // Only a failed lookup of DotSpatial.Projections gets here, and the library is loaded
             // once; a missing resource makes stream null and throws.
-            string thisExe = "SyviMex.Maproom.DotSpatial.Projections.dll";
-            using (System.IO.Stream stream = executingAssembly.GetManifestResourceStream(thisExe))
+            string resourceName = "SyviMex.Maproom.DotSpatial.Projections.dll";
+            using (System.IO.Stream stream = executingAssembly.GetManifestResourceStream(resourceName))
             {
-                byte[] ba = new byte[stream.Length];
-                stream.Read(ba, 0, ba.Length);
-                DotSpatialProjections = Assembly.Load(ba);
+                byte[] assemblyBytes = new byte[stream.Length];
+                stream.Read(assemblyBytes, 0, assemblyBytes.Length);
+                DotSpatialProjections = Assembly.Load(assemblyBytes);
                 return DotSpatialProjections;
             }
         }

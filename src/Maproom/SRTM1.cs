@@ -211,9 +211,9 @@ namespace SyviMex.Maproom
         /// <summary>
         /// Exceptions from Exists are not caught here.
         /// </summary>
-        public override bool RemoteFileExists(string url, string credenTialString)
+        public override bool RemoteFileExists(string url, string credentialString)
         {
-            var blob = CloudStorage.CreateCloudBlockBlob(new Uri(url), credenTialString);
+            var blob = CloudStorage.CreateCloudBlockBlob(new Uri(url), credentialString);
             if (blob != null)
             {
                 return blob.Exists();
@@ -252,18 +252,18 @@ namespace SyviMex.Maproom
         }
         public override  void DevConvertDemDataToHeightMap(string demDataPath, string heightImagePath, int xSize = 3601, int ySize = 3601)
         {
-            Bitmap b1 = new Bitmap(xSize, ySize, PixelFormat.Format48bppRgb);
-            Rectangle r = new Rectangle(0, 0, b1.Width, b1.Height);
+            Bitmap heightmapBitmap = new Bitmap(xSize, ySize, PixelFormat.Format48bppRgb);
+            Rectangle heightRect = new Rectangle(0, 0, heightmapBitmap.Width, heightmapBitmap.Height);
 
-            BitmapData d = b1.LockBits(r, ImageLockMode.ReadWrite, b1.PixelFormat);
+            BitmapData heightmapData = heightmapBitmap.LockBits(heightRect, ImageLockMode.ReadWrite, heightmapBitmap.PixelFormat);
 
             // Format48bppRgb holds three ushort channels per pixel. The same height goes to all
             // three.
             int step = 3;
 
-            using (FileStream output = new FileStream(demDataPath, System.IO.FileMode.Open, FileAccess.Read))
+            using (FileStream input = new FileStream(demDataPath, System.IO.FileMode.Open, FileAccess.Read))
             {
-                using (BinaryReader reader = new BinaryReader(output))
+                using (BinaryReader reader = new BinaryReader(input))
                 {
                     for (int y = 0; y < ySize; y++)
                     {
@@ -271,13 +271,13 @@ namespace SyviMex.Maproom
                         {
                             // Stride is in bytes, so halving it gives the row offset in 16-bit
                             // units.
-                            ushort* pixelRow = (ushort*)d.Scan0 + (y * d.Stride / 2);
+                            ushort* pixelRow = (ushort*)heightmapData.Scan0 + (y * heightmapData.Stride / 2);
                             for (int x = 0; x < xSize; x++)
                             {
-                                var by = new Byte[2];
-                                by[0] = reader.ReadByte();
-                                by[1] = reader.ReadByte();
-                                short outvalue = BitConverter.ToInt16(by, 0);
+                                var sampleBytes = new Byte[2];
+                                sampleBytes[0] = reader.ReadByte();
+                                sampleBytes[1] = reader.ReadByte();
+                                short outvalue = BitConverter.ToInt16(sampleBytes, 0);
                                 Console.WriteLine(outvalue);
                                 pixelRow[x * step] = (ushort)outvalue;
                                 pixelRow[x * step + 1] = (ushort)outvalue;
@@ -287,9 +287,9 @@ namespace SyviMex.Maproom
                     }
                 }
             }
-            b1.UnlockBits(d);
-            b1.Save(heightImagePath, ImageFormat.Png);
-            b1.Dispose();
+            heightmapBitmap.UnlockBits(heightmapData);
+            heightmapBitmap.Save(heightImagePath, ImageFormat.Png);
+            heightmapBitmap.Dispose();
         }
 
     }

@@ -1882,23 +1882,23 @@ namespace SyviMex.Maproom.Analytics
 
             // SendTest only prepares the batched requests and sends nothing. The service's batch
             // endpoint accepts at most 50 messages per request, so these 163 messages are split
-            // into four batches of 50, 50, 50 and 13. s[0] is only the first batch. Inspect the
+            // into four batches of 50, 50, 50 and 13. batches[0] is only the first batch. Inspect the
             // other elements to see the rest of what will go out.
-            var s = client.SendTest(mypropsList);
+            var batches = client.SendTest(mypropsList);
             // Only the first prepared batch is written out. With this fixed list there is always
             // at least one batch, so indexing element zero does not go past the end. The output
             // goes to the process's console, so it is seen only when the host has one attached.
-            Console.WriteLine(s[0].ToString());
+            Console.WriteLine(batches[0].ToString());
 
             // Send is the blocking call that posts every batch prepared above, in list order.
             // Because the batches go out separately, one batch can be accepted and another
             // rejected. The result is returned to the caller unexamined, so any check for failed
             // batches, or any retry, has to happen there. This method keeps no record of what was
             // already sent, so running it again sends the whole list again.
-            SendResult asyncp = client.Send(mypropsList);
+            SendResult sendResult = client.Send(mypropsList);
 
             // The caller gets the library's send result as it is. This method does not inspect it.
-            return asyncp;
+            return sendResult;
 
         }
 

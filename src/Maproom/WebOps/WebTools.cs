@@ -100,7 +100,7 @@ namespace SyviMex.Maproom.WebOps
 
         public static string ReadResponse(HttpWebRequest theRequest, out bool hasexception)
         {
-            var requestString = "";
+            var responseString = "";
             // Starts as true so that any WebException leaves it set; only a fully read response
             // clears it. On failure the returned string is the exception message, not a body.
             hasexception = true;
@@ -110,18 +110,18 @@ namespace SyviMex.Maproom.WebOps
                 {
                     using (StreamReader reader = new StreamReader(response.GetResponseStream()))
                     {
-                        requestString = reader.ReadToEnd();
+                        responseString = reader.ReadToEnd();
                     }
                 }
                 hasexception = false;
             }
             catch (WebException ex)
             {
-                requestString = ex.Message;
+                responseString = ex.Message;
                 ex.Response?.Close();
             }
 
-            return requestString;
+            return responseString;
         }
         private static string baseUrl = "https://api.fieldbook.com/v1/YOUR_BOOK_ID";
         private static string codeletGetUserUrl = "https://fieldbook.com/codelet/YOUR_BOOK_ID/GetUser";
