@@ -45,8 +45,7 @@ namespace SyviMex.Json {
         /// </summary>
         public static T DeserializeSingle<T>(string jsonString) {
             try {
-                T retval = JsonConvert.DeserializeObject<T>(jsonString);
-                return retval;
+                return JsonConvert.DeserializeObject<T>(jsonString);
             } catch(JsonReaderException e) {
                 Console.WriteLine(e.Message);
                 return default(T);

@@ -382,8 +382,7 @@ namespace SyviMex.Maproom {
             return latLimits;
         }
         public CoordinateGrid<GeoPoint> ProjectBoundingBox() {
-            CoordinateGrid<GeoPoint> gridTileIndex = GetTileGridFromArea(bboxCenter, width, height, zoomlevel);
-            return gridTileIndex;
+            return GetTileGridFromArea(bboxCenter, width, height, zoomlevel);
         }
         /// <summary>
         /// Expand tile bounding box to pixelbounding box

@@ -183,10 +183,7 @@ namespace SyviMex.Maproom
         }
         public int Count()
         {
-            int size = 0;
-            var flatvalues = this.GetFlatValues();
-            size = flatvalues.Count;
-            return size;
+            return this.GetFlatValues().Count;
         }
 
         public bool IsAntipodal(ref uint E, ref uint W)

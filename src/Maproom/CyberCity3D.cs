@@ -19,8 +19,7 @@ namespace SyviMex.Maproom
         {
             XmlDocument xd = new XmlDocument();
             xd.Load(daePath);
-            var xmlNodeList = xd.SelectNodes("//dae:library_geometries/dae:geometry", mgr);
-            return xmlNodeList;
+            return xd.SelectNodes("//dae:library_geometries/dae:geometry", mgr);
         }
 
         public int[][] GetTriFromGeometry(XmlNode geometryNode, XmlNamespaceManager mgr, out int[] arrMtlId)

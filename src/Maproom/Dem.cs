@@ -708,8 +708,7 @@ namespace SyviMex.Maproom
             float mixed0 = ((1 - coordinatesFraction.X) * pixel00) + (coordinatesFraction.X * pixel01);
             float mixed1 = ((1 - coordinatesFraction.X) * pixel10) + (coordinatesFraction.X * pixel11);
             // The cast truncates, so 1250.9 becomes 1250.
-            UInt16 pixValue = (UInt16)(((1 - coordinatesFraction.Y) * mixed1) + (coordinatesFraction.Y * mixed0));
-            return pixValue;
+            return (UInt16)(((1 - coordinatesFraction.Y) * mixed1) + (coordinatesFraction.Y * mixed0));
         }
 
 

@@ -52,16 +52,14 @@ namespace SyviMex.Maproom
         }
         public override string buildRemoteDemFilename(string localDemDataFilename)
         {
-            string zippedFile = Path.ChangeExtension(localDemDataFilename, ".zip");
-            return zippedFile;
+            return Path.ChangeExtension(localDemDataFilename, ".zip");
         }
 
 
         public override string BuildRemoteDemUrl(string localDemFilename)
         {
             string zippedFileName = buildRemoteDemFilename(localDemFilename);
-            string remoteDemUrl = Path.Combine("http://www.ngdc.noaa.gov/mgg/global/relief/ETOPO2/ETOPO2v2-2006/ETOPO2v2c/raw_binary", zippedFileName);
-            return remoteDemUrl;
+            return Path.Combine("http://www.ngdc.noaa.gov/mgg/global/relief/ETOPO2/ETOPO2v2-2006/ETOPO2v2c/raw_binary", zippedFileName);
         }
 
         public override Pixel GetDemPixelCoordinate(GeoPoint theLocation, Pixel offset)

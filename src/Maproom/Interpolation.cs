@@ -40,25 +40,17 @@ namespace SyviMex.Maproom
                 nextPixelOffset = 1;
             }
 
-            // Interleave pixel data
-            byte* pPixelRow0 = pSourceRow0;
-            byte* newPixelRow0 = pSourceRow0;
-            byte* pPixelRow1 = pSourceRow1;
-            byte* newPixelRow1 = pSourceRow1;
-
-            byte pixel_00 = pPixelRow0[(x * pixelSize) + pixelOffset];
-            byte pixel_01 = pPixelRow1[(x * pixelSize) + pixelOffset];
-            byte pixel_10 = newPixelRow0[((x + nextPixelOffset) * pixelSize) + pixelOffset];
-            byte pixel_11 = newPixelRow1[((x + nextPixelOffset) * pixelSize) + pixelOffset];
+            byte pixel_00 = pSourceRow0[(x * pixelSize) + pixelOffset];
+            byte pixel_01 = pSourceRow1[(x * pixelSize) + pixelOffset];
+            byte pixel_10 = pSourceRow0[((x + nextPixelOffset) * pixelSize) + pixelOffset];
+            byte pixel_11 = pSourceRow1[((x + nextPixelOffset) * pixelSize) + pixelOffset];
 
             // Blends horizontally, then vertically. For example, pixel_00=100, pixel_10=200,
             // fractionX=0.25 gives x1=125.
             float x1 = (1.0f - fractionX) * pixel_00 + fractionX * pixel_10;
             float x2 = (1.0f - fractionX) * pixel_01 + fractionX * pixel_11;
             // The cast truncates instead of rounding, so 127.9 becomes 127.
-            byte newPixel = (byte)((1.0f - fractionY) * x1 + fractionY * x2);
-
-            return newPixel;
+            return (byte)((1.0f - fractionY) * x1 + fractionY * x2);
         }
 
         // https://www.paintcodeapp.com/news/code-for-resampling-images

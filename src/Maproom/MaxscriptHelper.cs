@@ -6,8 +6,7 @@ namespace SyviMex.Maproom
     {
         public Mosaic<List<string>> MakeMosaicListString()
         {
-            var ms = new Mosaic<List<string>>();
-            return ms;
+            return new Mosaic<List<string>>();
         }
     }
 }

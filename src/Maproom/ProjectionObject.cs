@@ -45,9 +45,7 @@ namespace SyviMex.Maproom
         /// </summary>
         public int GetUtmZone(double lon)
         {
-            int retval = 0;
-            retval = (int)((Math.Floor((lon + 180.0) / 6) % 60.0) + 1);
-            return retval;
+            return (int)((Math.Floor((lon + 180.0) / 6) % 60.0) + 1);
         }
 
         /// <summary>

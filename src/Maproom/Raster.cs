@@ -484,8 +484,7 @@ namespace SyviMex.Maproom
         public UInt16 MapzenRGB2Height(byte[] bgr)
         {
             // found here: https://mapzen.com/documentation/terrain-tiles/formats/
-            UInt16 result = (UInt16)(bgr[2] * 256 + bgr[1] + bgr[0] / 256);
-            return result;
+            return (UInt16)(bgr[2] * 256 + bgr[1] + bgr[0] / 256);
         }
 
         /// <summary>

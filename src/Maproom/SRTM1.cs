@@ -100,8 +100,7 @@ namespace SyviMex.Maproom
         public override string BuildRemoteDemUrl(string localDemFilename)
         {
             string remoteDemName = buildRemoteDemFilename(localDemFilename);
-            string result = Path.Combine("https://tiles.example/srtm1/",remoteDemName);
-            return result;
+            return Path.Combine("https://tiles.example/srtm1/",remoteDemName);
         }
 
         /// <summary>

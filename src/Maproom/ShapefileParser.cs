@@ -167,8 +167,7 @@ namespace SyviMex.Maproom
                 result.Add(maxShape);
             }
             // Sorted by name as strings, so numeric names order as text: "10" comes before "2".
-            var orderedSet = result.OrderBy(o => o.name).ToList();
-            return orderedSet;
+            return result.OrderBy(o => o.name).ToList();
         }
     }
 }

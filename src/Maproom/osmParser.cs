@@ -54,12 +54,11 @@ namespace SyviMex.Maproom
         }
 
         /// <summary>
-        /// TryGetValue overwrites the new instance, so on a miss the returned value is the
-        /// dictionary's default, not an empty relation.
+        /// On a miss the returned value is the dictionary's default, null, not an empty relation.
         /// </summary>
-        public osmrelation getRelation(string id, out bool success)//we create new so the original will not be moved. If the relation is not found success is false;
+        public osmrelation getRelation(string id, out bool success)//If the relation is not found success is false;
         {
-            osmrelation outrelation = new osmrelation();
+            osmrelation outrelation;
             if (this.relationDict.TryGetValue(id, out outrelation)) success = true;
             else success = false;
 
@@ -68,7 +67,7 @@ namespace SyviMex.Maproom
 
         public osmway getWay(string id, out bool success)//if the way is not found success is false;
         {
-            osmway outway = new osmway();
+            osmway outway;
             if (this.wayDict.TryGetValue(id, out outway)) success = true;
             else success = false;
 
@@ -76,7 +75,7 @@ namespace SyviMex.Maproom
         }
         public osmnode getNode(string id, out bool success)//if the node is not found success is false;
         {
-            osmnode outosmnode = new osmnode();
+            osmnode outosmnode;
             if (this.nodeDict.TryGetValue(id, out outosmnode)) success = true;
             else success = false;
 
@@ -85,7 +84,7 @@ namespace SyviMex.Maproom
 
         public osmnode getSolitaireNode(string id, out bool success)//if the solitaire node is not found success is false;
         {
-            osmnode outosmnode = new osmnode();
+            osmnode outosmnode;
             if (this.solitaireNodeDict.TryGetValue(id, out outosmnode)) success = true;
             else success = false;
 

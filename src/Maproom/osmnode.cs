@@ -17,8 +17,7 @@ namespace SyviMex.Maproom
 
         public string[] GetTagKeys()
         {
-            var result = tag.Keys.Select(x => x.ToString()).ToArray();
-            return result;
+            return tag.Keys.ToArray();
         }
 
         public bool HasTags(string[] keys)

@@ -73,8 +73,7 @@ namespace SyviMex.Maproom.DEM
             var remoteDemFilename = buildRemoteDemFilename(localDemFilename);
             // Path.Combine adds no separator because the base ends in '/'. Without that slash it
             // would insert a backslash.
-            var remoteDemUrl = Path.Combine("https://storage.example/etopo1/", remoteDemFilename);
-            return remoteDemUrl;
+            return Path.Combine("https://storage.example/etopo1/", remoteDemFilename);
         }
 
         /// <summary>

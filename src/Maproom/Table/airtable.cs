@@ -98,8 +98,7 @@ namespace SyviMex.Maproom.Table
             var requestUrl = airtableHost + "/" + baseId + "/" + tableName + "/" + recordId;
             var httpWebRequest = CreateWebRequest("GET", requestUrl);
             var theResultString = ReadResponse(httpWebRequest, out hasexception);
-            JObject theResult = hasexception ? null : JObject.Parse(theResultString);
-            return theResult;
+            return hasexception ? null : JObject.Parse(theResultString);
         }
 
         /// <summary>
@@ -112,8 +111,7 @@ namespace SyviMex.Maproom.Table
             if (!hasexception)
             {
                 JObject theResult = JObject.Parse(theResultString);
-                JArray records = (JArray)theResult["records"];
-                return records;
+                return (JArray)theResult["records"];
             }
             return null;
         }
@@ -127,8 +125,7 @@ namespace SyviMex.Maproom.Table
             var theObjectList = new List<T>();
             for (var i = 0; i < records.Count; i++)
             {
-                var item = new T();
-                theObjectList.Add(item);
+                theObjectList.Add(new T());
             }
             return theObjectList;
         }
@@ -325,14 +322,13 @@ namespace SyviMex.Maproom.Table
                         JObject theResult = JObject.Parse(responseString);
                         // Only WebException is caught. An empty records array or a missing release
                         // throws to the caller.
-                        var appPackage = new AppPackage
+                        return new AppPackage
                         {
                             package_id = (string)theResult["records"][0]["fields"]["package_id"],
                             release = (int)theResult["records"][0]["fields"]["release"],
                             url = (string)theResult["records"][0]["fields"]["url"],
                             notes = (string)theResult["records"][0]["fields"]["notes"],
                         };
-                        return appPackage;
 
                     }
                 }
@@ -363,14 +359,13 @@ namespace SyviMex.Maproom.Table
                     {
                         string responseString = await streamReader.ReadToEndAsync().ConfigureAwait(false);
                         JObject theResult = JObject.Parse(responseString);
-                        var permissionPackage = new PermissionPackage()
+                        return new PermissionPackage()
                         {
                             permissionset_id = (string)theResult["records"][0]["fields"]["permissionset_id"],
                             release = (int)theResult["records"][0]["fields"]["release"],
                             url = (string)theResult["records"][0]["fields"]["url"],
                             notes = (string)theResult["records"][0]["fields"]["notes"],
                         };
-                        return permissionPackage;
 
                     }
                 }
