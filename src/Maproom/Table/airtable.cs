@@ -5,7 +5,6 @@ using System.Net;
 using System.Threading.Tasks;
 using System.IO;
 using Newtonsoft.Json.Linq;
-using Newtonsoft.Json;
 using System.Windows.Forms;
 
 namespace SyviMex.Maproom.Table

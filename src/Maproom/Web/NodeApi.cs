@@ -1,5 +1,4 @@
 using SyviMex.Json;
-using Newtonsoft.Json;
 using System;
 using System.IO;
 using System.Net;
